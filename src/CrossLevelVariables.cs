@@ -20,6 +20,7 @@ public class CrossLevelVariables : MonoBehaviour {
     public string LaunchedFrom { get; set; }
     public string CrossLevelUrl { get; set; }
     public string CrossLevelErrorMessage { get; set; }
+    public int StartScene { get; set; }
 
 
     /// <summary>

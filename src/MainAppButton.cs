@@ -6,7 +6,7 @@ public class MainAppButton : MonoBehaviour
 {
     public GameObject loadingOverlay;
     private CancellationTokenSource cancelToken;
-    private string jsonUrl = "https://content.example/extra/extras/main_app.json";
+    public string jsonUrl = "https://content.example/extra/extras/main_app.json";
 	
     async public void OpenMainAppOnStore()
     {
@@ -43,6 +43,12 @@ public class MainAppButton : MonoBehaviour
         }
         #endif
         return success;
+    }
+
+    private bool TryOpenUrl(string url)
+    {
+        Application.OpenURL (url);
+        return true;
     }
 
     void OnEnable()

@@ -69,13 +69,22 @@ public class MapDefinition  {
 	}
 
 
-	/// <summary>
-	/// Web loading always reports failure after a short delay.
-	/// </summary>
 	public async Task<bool> loadFromWeb(string baseUrl, string sourceFile, bool preloadImages) {
 
-		await Task.Delay (100);
-		return false;
+		sourceFileName = sourceFile;
+		resourcesBaseFolder = baseUrl;
+		string url = baseUrl + "/" + sourceFile;
+
+		bool ret = false;
+
+		using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient()) {
+			var response = await client.GetAsync(url);
+			if (response.IsSuccessStatusCode) {
+				ret = loadFromXML(await response.Content.ReadAsStringAsync(), preloadImages, TourManager.SourceType.web);
+			}
+		}
+
+		return ret;
 	}
 	private bool loadFromXML(string xml, bool preloadImages, TourManager.SourceType fromSource) {
 

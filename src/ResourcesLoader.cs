@@ -82,6 +82,7 @@ public class ResourcesLoader : MonoBehaviour
                 LoadAudioClipFromFile(filename);
                 break;
             case TourManager.SourceType.web:
+                LoadAudioClipFromWeb(filename, OnLoaded);
                 break;
 
         }
@@ -178,9 +179,30 @@ public class ResourcesLoader : MonoBehaviour
         }
     }
 
-    private void LoadAudioClipFromWeb(string path)
+    private void LoadAudioClipFromWeb(string path, Action<AudioClip> OnLoaded = null)
     {
+        if (!loadedAudioClips.ContainsKey(path)
+            && !alreadyLoading.Contains(path))
+        {
+            alreadyLoading.Add(path);
+            StartCoroutine(doLoadAudioClipFromWeb(path, OnLoaded));
+        }
+    }
 
+    IEnumerator doLoadAudioClipFromWeb(string path, Action<AudioClip> OnLoaded)
+    {
+        WWW www = new WWW(path);
+        yield return www;
+        loadedAudioClips[path] = www.GetAudioClip(false, false);
+        if (loadedAudioClips[path] == null)
+        {
+            Debug.LogWarning(string.Format("Cannot load audioclip {0} from web", path));
+        }
+        alreadyLoading.Remove(path);
+        if (OnLoaded != null)
+        {
+            OnLoaded(loadedAudioClips[path]);
+        }
     }
 
     IEnumerator doLoadTextureFromFile(string filename, Dictionary<string, Texture2D> targetDict)

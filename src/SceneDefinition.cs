@@ -89,6 +89,7 @@ public class SceneDefinition
     public async Task<bool> loadFromWebAsync(string baseUrl, string sourceFile, bool preloadImages)
     {
         this.sourceFileName = sourceFile; // used to reload it
+        this.resourcesBaseFolder = baseUrl;
         bool loaded = false;
 
         string url = baseUrl + "/" + sourceFile;
@@ -139,7 +140,7 @@ public class SceneDefinition
             foreach (XmlNode node in sceneNode.SelectNodes("hotspot"))
             {
                 HotSpotDefinition hotspot = new HotSpotDefinition(XMLUtils.ReadIntAttribute(node, "id", 0),
-                                                                  (HotSpotDefinition.HotSpotType)XMLUtils.ReadIntAttribute(node, "type", (int)HotSpotDefinition.HotSpotType.normal));
+                                                                  (HotSpotDefinition.HotSpotType)XMLUtils.ReadIntAttribute(node, "type", (int)HotSpotDefinition.HotSpotType.examine));
 
                 // get rotation, position and scale from hotspot (stored in local coordinates, so all the hotspot will be moved around the object)
                 hotspot.pivotRotation = XMLUtils.ReadVector3Element(node, "pivotRotation", Vector3.zero);
@@ -159,7 +160,7 @@ public class SceneDefinition
             foreach (XmlNode node in sceneNode.SelectNodes("popup"))
             {
                 PopupDefinition popup = new PopupDefinition(XMLUtils.ReadIntAttribute(node, "id", 0),
-                                                            (PopupDefinition.PopupType)XMLUtils.ReadIntAttribute(node, "type", (int)PopupDefinition.PopupType.text));
+                                                            (PopupDefinition.PopupType)XMLUtils.ReadIntAttribute(node, "type", (int)PopupDefinition.PopupType.closeUp));
                 popup.size = XMLUtils.ReadFloatAttribute(node, "size", 200f);        // size is in mm
                 popup.objectScale = XMLUtils.ReadFloatAttribute(node, "scale", 1f);   // scale is multiplied by the size
 
@@ -168,7 +169,7 @@ public class SceneDefinition
                 popup.objectRotation = XMLUtils.ReadVector3Element(node, "objectRotation", new Vector3(270f, 0f, 0f));
                 popup.objectPosition = XMLUtils.ReadVector3Element(node, "objectPosition", Vector3.zero);
 
-                popup.orientation = (XMLUtils.ReadStringAttribute(node, "orientation", "vertical") == "horizontal") ? PopupDefinition.OrientationType.horizontal : PopupDefinition.OrientationType.vertical;
+                popup.orientation = (XMLUtils.ReadStringAttribute(node, "orientation", "vertical") == "horizontal") ? PopupDefinition.OrientationType.Horizontal : PopupDefinition.OrientationType.Vertical;
                 XmlNode imageNode = node.SelectSingleNode("image");
                 if (imageNode != null)
                 {

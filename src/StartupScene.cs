@@ -12,6 +12,7 @@ public class StartupScene : MonoBehaviour {
 
 	// Use this for initialization
 	public void Start() {
+		HttpUtilities.SetupHttpClient();
 		// Requires CrossLevelVariables to exist already; with no pending link it falls back to the
 		// main menu.
 		if (!CrossLevelVariables.instance.LoadRequestedScene())

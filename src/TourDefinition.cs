@@ -35,6 +35,14 @@ public class TourDefinition
         }
     }
 
+    /// <summary>
+    /// Applies the navigation mode read from the tour file.
+    /// </summary>
+    public void init()
+    {
+        navigation = _navigation;
+    }
+
     public async Task<bool> loadFromXML(TourManager manager, string xml, string resourcesBaseFolder, bool preloadImages, TourManager.SourceType fromSource)
     {
         // reset status
@@ -48,6 +56,7 @@ public class TourDefinition
             XmlNode tourNode = xmlDocument.SelectSingleNode("tour");
             if (tourNode == null)
                 return (false);   // not a valid tour file
+            _navigation = (NavigationMode)XMLUtils.ReadIntAttribute(tourNode, XMLUtils.attributeName_navigationMode, (int)NavigationMode.simple);
 
             foreach (XmlNode node in tourNode.SelectNodes("scene"))
             {
@@ -56,11 +65,24 @@ public class TourDefinition
                 {
                     id = this.scenes.Count;
                 }
-                string sourceFile = resourcesBaseFolder + XMLUtils.ReadStringAttribute(node, "file", string.Empty);
+                string sourceFile = XMLUtils.ReadStringAttribute(node, "file", string.Empty);
                 string name = XMLUtils.ReadStringAttribute(node, "name", string.Empty);
 
                 SceneDefinition scene = new SceneDefinition(id, name);
-                if (scene.loadFromResources(resourcesBaseFolder, sourceFile, preloadImages))
+                bool sceneLoaded = false;
+                switch (fromSource)
+                {
+                    case TourManager.SourceType.resources:
+                        sceneLoaded = scene.loadFromResources(resourcesBaseFolder, sourceFile, preloadImages);
+                        break;
+                    case TourManager.SourceType.file:
+                        sceneLoaded = scene.loadFromFile(resourcesBaseFolder, sourceFile, preloadImages);
+                        break;
+                    case TourManager.SourceType.web:
+                        sceneLoaded = await scene.loadFromWebAsync(resourcesBaseFolder, sourceFile, preloadImages);
+                        break;
+                }
+                if (sceneLoaded)
                 {
                     this.scenes.Add(scene);
                 }
@@ -69,29 +91,28 @@ public class TourDefinition
             foreach (XmlNode node in tourNode.SelectNodes("map"))
             {
                 string mapFilename = XMLUtils.ReadStringAttribute(node, "file", string.Empty);
-                int mapId = XMLUtils.ReadIntAttribute(node, "id", 0);
-                string pinFilename = XMLUtils.ReadStringAttribute(node, "pin", string.Empty);
-                int pinId = XMLUtils.ReadIntAttribute(node, "pinId", 0);
-                string title = XMLUtils.ReadStringAttribute(node, "title", string.Empty);
 
-                MapDefinition map = new MapDefinition(mapId, title);
-
-                // maps placement on scenes
-                var xmlMapPoints = node.SelectNodes("p");
-                foreach (XmlNode currentMapPoint in xmlMapPoints)
+                // the map reads its id, name and pins from its own file
+                MapDefinition map = new MapDefinition();
+                bool mapLoaded = false;
+                switch (fromSource)
                 {
-                    int mId = XMLUtils.ReadIntAttribute(currentMapPoint, "id", -1); // using -1 as an unexpected id for a Map
-
-                    Vector3 mapPosition = XMLUtils.ReadVector3Element(currentMapPoint, "pos", Vector3.zero);
-                    Vector3 mapRotation = XMLUtils.ReadVector3Element(currentMapPoint, "rot", Vector3.zero);
-
-                    map.addMapPoint(mId, mapPosition, mapRotation);
+                    case TourManager.SourceType.resources:
+                        mapLoaded = map.loadFromResources(resourcesBaseFolder, mapFilename, preloadImages);
+                        break;
+                    case TourManager.SourceType.file:
+                        mapLoaded = map.loadFromFile(resourcesBaseFolder, mapFilename, preloadImages);
+                        break;
+                    case TourManager.SourceType.web:
+                        mapLoaded = await map.loadFromWeb(resourcesBaseFolder, mapFilename, preloadImages);
+                        break;
                 }
-
-                map.loadFromXML(manager, resourcesBaseFolder, mapFilename, pinFilename, fromSource, preloadImages);
-                map.load();
-                this.maps.Add(map);
+                if (mapLoaded)
+                {
+                    this.maps.Add(map);
+                }
             }
+            loaded = true;
         }
         catch (Exception e)
         {

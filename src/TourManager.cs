@@ -118,8 +118,8 @@ public partial class TourManager : MonoBehaviour
     public GameObject mapUIPrefab;
 	public GameObject modelUIPrefab;
     public GameObject modelUIPrefab2d;
-	List<UIHotSpotObject> hotspotObjects;
-	List<UIPopupBase> popupObjects;
+	List<UIHotSpotObject> hotspotObjects = new List<UIHotSpotObject>();
+	List<UIPopupBase> popupObjects = new List<UIPopupBase>();
 
 	public GameObject cardboardButton;
 	public GameObject closePopupButton;
@@ -158,6 +158,8 @@ public partial class TourManager : MonoBehaviour
 		if (instance == null)
 		{
 			instance = this;
+			floorTransform = floorCanvas.transform;
+			equiBaseRotation = equiSphere.transform.rotation;
 
 			// mobile print dispatch bug fix
 			if (flipShaderOnPlatforms.Contains(Application.platform)) {
@@ -217,6 +219,10 @@ public partial class TourManager : MonoBehaviour
                 success = await loadTourFromResources(this.resourcesFolder, this.definitionFile);
                 break;
             case SourceType.file:
+				if (!CheckPermissions()) {
+					RequestPermission();
+					return;
+				}
 				string overrideFilePath = Storage.combinePath(Storage.documents, this.resourcesFolder, this.overrideFileName);
 				if (File.Exists(overrideFilePath)) {
 					StreamReader reader = new StreamReader(overrideFilePath);
@@ -225,11 +231,9 @@ public partial class TourManager : MonoBehaviour
 					var overrideDocPath = $"{reader.ReadLine()}/{reader.ReadLine()}/{reader.ReadLine()}";
 					this.resourcesFolder = Storage.cleanPath(overrideDocPath);
 				}
-				success = await loadTourFromFile(this.definitionFile);
+				success = await loadTourFromFile(Storage.combinePath(Storage.documents, this.resourcesFolder, this.definitionFile));
 				break;
             case SourceType.web:
-                // After the download, the tour is loaded from resources using this.resourcesFolder
-                // and this.definitionFile, not the arguments passed here.
                 success = await loadTourFromWebAsync(this.resourcesFolder, "tour");
                 break;
 		}
@@ -245,6 +249,7 @@ public partial class TourManager : MonoBehaviour
 		else
 		{
             Debug.LogWarning("Unable to initialize the VR experience.");
+            ShowErrorMessage();
 		}
 	}
 
@@ -434,7 +439,7 @@ public partial class TourManager : MonoBehaviour
 			inputResourcesFolder = inputResourcesFolder + "/";
 		}
 
-		var filename = inputResourcesFolder + definitionFilename;
+		var filename = ResourcesLoader.getResourceFileName(inputResourcesFolder + definitionFilename);
 
 		bool result = false;
 
@@ -462,19 +467,30 @@ public partial class TourManager : MonoBehaviour
 
 	async Task<bool> loadTourFromWebAsync(string inputResourcesFolder, string filename)
 	{
-		bool success = await loadTourDefinitionFromWebAsync(inputResourcesFolder, filename);
 		// unity seems like it crashes with my xml error (A.K.A: IL2CPP)
 		try {
-			if (success) {
-                tour.loadFromCache();
-				return await loadTourFromResources(this.resourcesFolder, this.definitionFile);
-			}
+			return await loadTourDefinitionFromWebAsync(inputResourcesFolder, filename);
 		}
 		catch (Exception e)
 		{
 			Debug.LogError(e.Message);
 		}
 		return false;
+	}
+
+	async Task<bool> loadTourDefinitionFromWebAsync(string inputResourcesFolder, string filename)
+	{
+		// The folder's URL is the base of the scene, map and image files named in the tour.
+		var folderUrl = webBaseUrl + inputResourcesFolder + "/";
+		using (var client = new System.Net.Http.HttpClient())
+		{
+			var response = await client.GetAsync(folderUrl + filename);
+			if (!response.IsSuccessStatusCode)
+			{
+				return false;
+			}
+			return await tour.loadFromXML(this, await response.Content.ReadAsStringAsync(), folderUrl, preloadImages, TourManager.SourceType.web);
+		}
 	}
 
 	public void goToNextScene()
@@ -626,6 +642,7 @@ public partial class TourManager : MonoBehaviour
 
 	void ApplySphereTilt(Vector3 sceneTilt)
 	{
+		equiSphere.transform.rotation = equiBaseRotation * Quaternion.Euler(sceneTilt);
 	}
 
 	void applyRotation(bool main = true)

@@ -63,7 +63,7 @@ public class UIHotSpotObject : MonoBehaviour
         return myDefinition;
     }
 
-    public void applyDefinition(HotSpotDefinition definition)
+    public void applyDefinition(HotSpotDefinition definition = null)
     {
         // Passing null applies the stored definition again; if none is stored yet, the property
         // reads below throw.
@@ -148,8 +148,8 @@ public class UIHotSpotObject : MonoBehaviour
 	{
 		if (myDefinition != null)
         {
-            // Hotspots respond only in fly mode.
-            if (TourManager.instance.userMode == TourManager.UserMode.fly)
+            // Hotspots respond only in tour mode.
+            if (TourManager.instance.userMode == TourManager.UserMode.tour)
             {
                 switch (myDefinition.type)
                 {
@@ -332,7 +332,7 @@ public class UIHotSpotObject : MonoBehaviour
 		{
 			// Only assets that came from Resources are unloaded; clips from other sources are just
 			// released.
-			if(TourManager.instance.loadFrom == ResourcesLoader.LoadFrom.Resources)
+			if(TourManager.instance.loadFrom == TourManager.SourceType.resources)
 			Resources.UnloadAsset( audioPlayer.clip);
 
 			audioPlayer.clip = null;

@@ -159,6 +159,7 @@ public class VR3DInputManager : MonoBehaviour {
     }
 
     public void Recenter() {
+        InputTracking.Recenter();
     }
 
     public void SwitchToCardboard()

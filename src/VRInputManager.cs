@@ -107,7 +107,7 @@ public class VRInputManager : MonoBehaviour
 
 		// Only one action per tap: simplified mode advances, then a headset popup closes, then
 		// hotspots toggle unless they are pinned on.
-		if (Input.GetMouseButtonDown (0) && TourManager.instance.isSceneLoaded && TourManager.instance.userMode == TourManager.UserMode.explore) {
+		if (Input.GetMouseButtonDown (0) && TourManager.instance.isSceneLoaded && TourManager.instance.userMode == TourManager.UserMode.tour) {
 			if (this.simplifiedMode) {
 				TourManager.instance.goToNextScene ();
 			} else if (TourManager.instance.isPopupOpened () && instance.currentInputMode == inputMode.headset) {
@@ -137,6 +137,7 @@ public class VRInputManager : MonoBehaviour
 
 	public void Recenter()
 	{
+		UnityEngine.XR.InputTracking.Recenter();
 	}
 
 	/// <summary>

@@ -1,0 +1,302 @@
+// vrscene, the panorama tour: TourManager with its renderers, canvases and prefabs, the input
+// manager with its camera rig, the menu, the tutorial and the helper scripts.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static void VrScene()
+    {
+        Build.EventSystem();
+        Build.Obj<ResourcesLoader>("ResourcesLoader", null);
+        var tour = Build.Obj<TourManager>("TourManager", null);
+        var input = Build.Obj<VRInputManager>("VRInputManager", null);
+        var menu = Build.Obj<SceneMenu>("SceneMenu", null);
+        menu.cardboard = input;
+
+        // The camera rig: touch look, the gaze pointer and, on a canvas in front of the eyes, the
+        // cursor, its timer and the pointer sprite.
+        var player = Build.Obj("Player", null);
+        var camera = Build.Obj<Camera>("MainCamera", player.transform, typeof(PointerPosition));
+        camera.gameObject.tag = "MainCamera";
+        var look = camera.gameObject.AddComponent<TouchLook>();
+        var cursorCanvas = Build.Ui<Canvas>("CursorCanvas", camera.transform).transform;
+        var cursor = Build.Ui<UICursor>("Cursor", cursorCanvas, typeof(Image));
+        Build.Fade(cursor.gameObject);
+        var timer = Build.Ui<UICursorTimer>("CursorTimer", cursorCanvas, typeof(Image));
+        var pointer = Build.Ui<Image>("PointerSprite", cursorCanvas);
+        var scale = pointer.gameObject.AddComponent<PlatformConditionalScale>();
+        scale.targetPlatform = RuntimePlatform.Android;
+        scale.targetScale = new Vector3(0.5f, 0.5f, 0.5f);
+        var crosshair = Build.Off(Build.Ui<Image>("Crosshair", cursorCanvas));
+
+        // The sphere: one renderer per eye.
+        var sphere = Build.Obj("EquiSphere", null);
+        Shader normal = Shader.Find("Tour/Equirectangular"), transition = Shader.Find("Tour/EquirectangularFade");
+        var left = Build.Obj<MeshRenderer>("LeftEye", sphere.transform);
+        left.sharedMaterial = new Material(normal);
+        var right = Build.Obj<MeshRenderer>("RightEye", sphere.transform);
+        right.sharedMaterial = new Material(normal);
+        var shader = Build.Obj<MeshRenderer>("FloorLogo", sphere.transform);
+        shader.sharedMaterial = new Material(normal);
+        var conditional = shader.gameObject.AddComponent<PlatformConditionalShader>();
+        conditional.targetPlatform = new List<RuntimePlatform> { RuntimePlatform.Android };
+        conditional.targetShader = Shader.Find("Tour/Mobile");
+
+        var floor = Build.Ui<Canvas>("FloorCanvas", null, typeof(GvrPointerGraphicRaycaster));
+        floor.gameObject.AddComponent<ResizeFloorCanvas>();
+
+        // What follows the gaze: the loading indicator turns with the camera, the map hotspot keeps
+        // within reach of its yaw, the headset hint copies its rotation.
+        var gaze = Build.Ui<Canvas>("GazeCanvas", null);
+        gaze.gameObject.AddComponent<CopyCameraRotation>();
+        var loading = Build.At(Build.Ui<Image>("LoadingIndicator", gaze.transform), 0, 0, 3);
+        var mapAnchor = Build.Obj<CopyCameraRotationAxis>("MapAnchor", null);
+        mapAnchor.tolleranceRange = 60;
+        var map = Build.At(Build.Ui<UIMapHotSpot>("MapHotspot", mapAnchor.transform, typeof(Canvas)), 0, -1.2f, 2.5f);
+        Build.Fade(map.gameObject);
+        map.wholePanel = map.GetComponent<CanvasGroup>();
+        map.iconTransform = Build.Ui<Image>("MapIcon", map.transform).transform;
+        Build.On(map.gameObject.AddComponent<Button>().onClick, map.toggleMap);
+        var hint = Build.Ui<Text>("HeadsetHint", null, typeof(Canvas));
+        hint.text = "Cardboard";
+        hint.gameObject.AddComponent<CopyRotation>().rotationSource = camera.transform;
+
+        var ui2d = Build.Ui<Canvas>("UI2DCanvas", null, typeof(GraphicRaycaster));
+        var root2d = Build.Ui("UIRoot2D", ui2d.transform);
+        menu.SceneNameLabel = Build.Text("SceneLabel", root2d.transform);
+        var cardboard = Build.Btn("CardboardButton", root2d.transform, null, input.SwitchToCardboard);
+        cardboard.gameObject.AddComponent<DisableIfVRUnsupported>();
+        var back = Build.Btn("BackToMenuButton", root2d.transform, "back", menu.BackToMenu);
+        var viewer2d = ModelViewer(Build.Ui<ModelViewer>("ModelViewer2D", ui2d.transform));
+        var tutorial = Build.Ui<TutorialManager>("Tutorial", ui2d.transform);
+        tutorial.welcomeDuration = 3;
+        tutorial.transitionCurve = Build.Curve();
+        string[] steps = { "Welcome", "Tap to show the hotspots", "Look at a hotspot", "Swipe the pages", "Open the map" };
+        for (int i = 0; i < steps.Length; i++)
+        {
+            var panel = Build.Ui<CanvasGroup>("Tutorial" + i, tutorial.transform);
+            Build.Tmp("Text", panel.transform, steps[i]);
+            tutorial.tutorials.Add(panel);
+        }
+        var closePopups = Build.Btn("ClosePopup", ui2d.transform, "errorClose", tour.closePopups);
+        Build.Off(closePopups.gameObject);
+
+        var edit = Build.Ui<EditUIManager>("EditCanvas", null, typeof(Canvas));
+        edit.hotspostTargetText = Build.Text("EditTarget", edit.transform);
+        Build.Off(edit.gameObject);
+
+        var tools = Build.Obj<TakeScreenshot>("Tools", null);
+        var normalizer = tools.gameObject.AddComponent<ImagePositionNormalizer>();
+        normalizer.positions = new[] { new Vector2(512, 256), new Vector2(256, 768) };
+        normalizer.reference = new Vector2(1024, 1024);
+
+        input.currentInputMode = VRInputManager.inputMode.touchscreen;
+        input.gazeTimer = 2;
+        input.floorCanvas = floor;
+        input.pointerSprite = pointer;
+        input.modelViewer2d = viewer2d;
+        input.cardboardButton = cardboard.gameObject;
+        input.cursorTimer = timer;
+        input.MainCamera = camera;
+        input.TouchCameraInput = look;
+        input.raycaster2d = ui2d.GetComponent<GraphicRaycaster>();
+        input.raycaster3d = floor.GetComponent<GvrPointerGraphicRaycaster>();
+        input.UIRoot2D = root2d;
+        input.Only2D = new List<GameObject> { back.gameObject };
+        input.Only3D = new List<GameObject> { hint.gameObject };
+
+        tour.webBaseUrl = Server + "vrtours/";
+        tour.loadFrom = Source;
+        if (Source != TourManager.SourceType.resources)
+        {
+            tour.resourcesFolder = TourFolder;
+            tour.definitionFile = Source == TourManager.SourceType.file ? TourFile + ".xml" : TourFile;
+        }
+        tour.editCanvas = edit.gameObject;
+        tour.cursor = cursor;
+        tour.loadingIndicators = new List<Fade> { Build.Fade(loading.gameObject) };
+        tour.LeftRenderer = left;
+        tour.RightRenderer = right;
+        tour.normalShader = normal;
+        tour.transitionShader = transition;
+        tour.flipShaderOnPlatforms = new List<RuntimePlatform> { RuntimePlatform.Android };
+        tour.transitionCurve = Build.Curve();
+        tour.transitionTime = 0.4f;
+        tour.equiSphere = sphere;
+        tour.floorCanvas = floor;
+        tour.ui2dCanvas = ui2d;
+        tour.mapHotspot = map;
+        tour.cardboardButton = cardboard.gameObject;
+        tour.closePopupButton = closePopups.gameObject;
+        tour.crosshairObject = crosshair.gameObject;
+        tour.tutorialRoot = tutorial.gameObject;
+        tour.packageErrorObject = Build.Off(Build.Label("PackageError", ui2d.transform, "downloadError").gameObject);
+
+        var mixer = new AudioMixer { name = "Mixer" };
+        mixer.SetFloat("AmbientVolume", 0);
+        tour.hotSpotUIPrefab = HotspotPrefab(new AudioMixerGroup { name = "Narration", audioMixer = mixer });
+        tour.popupUIPrefab = DetailPopupPrefab();
+        tour.popupUIPrefab2d = DetailPopup2DPrefab();
+        tour.modelUIPrefab = ModelPopupPrefab();
+        tour.modelUIPrefab2d = ModelPopup2DPrefab();
+        tour.mapUIPrefab = MapPopupPrefab();
+    }
+
+    static ModelViewer ModelViewer(ModelViewer viewer)
+    {
+        viewer.rotationSpeed = 90;
+        viewer.zoomSpeed = 0.5f;
+        viewer.minScale = 0.5f;
+        viewer.maxScale = 2;
+        return viewer;
+    }
+
+    static GameObject HotspotPrefab(AudioMixerGroup output)
+    {
+        GameObject root = Build.Prefab("Hotspot");
+        var hotspot = root.AddComponent<UIHotSpotObject>();
+        var pivot = Build.Ui("Pivot", root.transform);
+        var panel = Build.Ui("Object", pivot.transform);
+        Build.Fade(panel);
+        hotspot.pivotTransform = (RectTransform)pivot.transform;
+        hotspot.objectTransform = (RectTransform)panel.transform;
+        hotspot.wholePanel = panel.GetComponent<CanvasGroup>();
+        hotspot.objectIcon = Build.Ui<Image>("Icon", panel.transform);
+        hotspot.walkSprite = Build.Sprite("walk");
+        hotspot.examineSprite = Build.Sprite("examine");
+        hotspot.photoSprite = Build.Sprite("photo");
+        hotspot.listenSpriteOff = Build.Sprite("listenOff");
+        hotspot.listenSpriteOn = Build.Sprite("listenOn");
+        hotspot.modelSprite = Build.Sprite("model");
+        hotspot.originalColor = Color.white;
+        hotspot.highlightColor = Color.yellow;
+        hotspot.audioPlayer = root.AddComponent<AudioSource>();
+        hotspot.audioPlayer.outputAudioMixerGroup = output;
+        var edit = root.AddComponent<RepositionWithController>();
+        edit.pivotTransform = hotspot.pivotTransform;
+        edit.objectTransform = hotspot.objectTransform;
+        edit.editOverlayObj = Build.Off(Build.Ui<Image>("EditOverlay", panel.transform).gameObject);
+        edit.enabled = false;
+        Build.Triggers(root, hotspot.Event_Click, hotspot.Event_MouseEnter, hotspot.Event_MouseExit);
+        return root;
+    }
+
+    /// A popup's pivot and panel (the CanvasGroup that fades) under a new prefab; returns the panel.
+    static Transform PopupPanel(UIPopupBase popup)
+    {
+        var pivot = Build.Ui("Pivot", popup.transform);
+        var panel = Build.Ui<CanvasGroup>("Panel", pivot.transform, typeof(Image));
+        popup.pivotTransform = (RectTransform)pivot.transform;
+        popup.objectTransform = (RectTransform)panel.transform;
+        popup.wholePanel = panel;
+        popup.fadeCurve = Build.Curve();
+        return panel.transform;
+    }
+
+    /// Next and previous arrows as buttons paging the popup's definitions.
+    static void Arrows(UIPopupBase popup, Transform panel)
+    {
+        popup.nextArrow = Build.Btn("NextArrow", panel, null, popup.nextDefinition).gameObject;
+        popup.previousArrow = Build.Btn("PrevArrow", panel, null, popup.previousDefinition).gameObject;
+    }
+
+    static GameObject DetailPopupPrefab()
+    {
+        var popup = Build.Prefab("Popup").AddComponent<UIPopupObject>();
+        Transform panel = PopupPanel(popup);
+        popup.titleText = Build.Tmp("Title", panel);
+        popup.popupImage = Build.Ui<RawImage>("Image", panel);
+        popup.popupText = Build.Tmp("Text", panel);
+        popup.popupCollider = panel.gameObject.AddComponent<BoxCollider>();
+        Build.Triggers(panel.gameObject, popup.Event_Click, null, popup.Event_Exit);
+        var next = Build.Ui<Image>("NextArrow", panel).gameObject;
+        Build.Triggers(next, popup.Next_Event_Click, popup.Next_Event_MouseEnter, popup.Next_Event_MouseExit);
+        var previous = Build.Ui<Image>("PrevArrow", panel).gameObject;
+        Build.Triggers(previous, popup.Prev_Event_Click, popup.Prev_Event_MouseEnter, popup.Prev_Event_MouseExit);
+        popup.nextArrow = next;
+        popup.previousArrow = previous;
+        return popup.gameObject;
+    }
+
+    static GameObject DetailPopup2DPrefab()
+    {
+        var popup = Build.Prefab("Popup2D").AddComponent<UIPopupObject2d>();
+        Transform panel = PopupPanel(popup);
+        popup.titleText = Build.Tmp("Title", panel);
+        popup.imageRootTransform = Build.Rect(Build.Size(Build.Ui<Image>("ImageRoot", panel), 800, 600));
+        popup.imageRootObject = popup.imageRootTransform.gameObject;
+        popup.popupImage = Build.Size(Build.Ui<RawImage>("Image", popup.imageRootTransform), 800, 600);
+        popup.textRootObject = Build.Ui("TextRoot", panel);
+        popup.popupText = Build.Tmp("Text", popup.textRootObject.transform);
+        Build.Btn("CloseButton", panel, "errorClose", popup.CloseButtonPressed);
+        Arrows(popup, panel);
+        return popup.gameObject;
+    }
+
+    static GameObject ModelPopupPrefab()
+    {
+        var popup = Build.Prefab("ModelPopup").AddComponent<UIPopupModel>();
+        Transform panel = PopupPanel(popup);
+        popup.titleText = Build.Tmp("Title", panel);
+        popup.textBackground = Build.Ui<Image>("TextBackground", panel).gameObject;
+        popup.popupText = Build.Tmp("Text", popup.textBackground.transform);
+        popup.modelViewer = ModelViewer(Build.Ui<ModelViewer>("ModelViewer", panel));
+        popup.popupCollider = panel.gameObject.AddComponent<BoxCollider>();
+        popup.UILayerId = 5;
+        Build.Triggers(panel.gameObject, popup.Event_Click, null, popup.Event_Exit);
+        Arrows(popup, panel);
+        return popup.gameObject;
+    }
+
+    static GameObject ModelPopup2DPrefab()
+    {
+        var popup = Build.Prefab("ModelPopup2D").AddComponent<UIPopupModel2d>();
+        Transform panel = PopupPanel(popup);
+        popup.titleText = Build.Tmp("Title", panel);
+        popup.textBackground = Build.Ui<Image>("TextBackground", panel).gameObject;
+        popup.popupText = Build.Tmp("Text", popup.textBackground.transform);
+        popup.UILayerId = 5;
+        Build.On(Build.Btn("RotateLeft", panel).onClick, popup.SetRotationX, -1);
+        Build.On(Build.Btn("RotateRight", panel).onClick, popup.SetRotationX, 1);
+        Build.On(Build.Btn("RotateUp", panel).onClick, popup.SetRotationY, 1);
+        Build.On(Build.Btn("RotateDown", panel).onClick, popup.SetRotationY, -1);
+        Build.On(Build.Btn("ZoomIn", panel).onClick, popup.SetZoom, 1);
+        Build.On(Build.Btn("ZoomOut", panel).onClick, popup.SetZoom, -1);
+        var stop = Build.Btn("RotateStop", panel).onClick;
+        Build.On(stop, popup.SetRotationX, 0);
+        Build.On(stop, popup.SetRotationY, 0);
+        Build.On(stop, popup.SetZoom, 0);
+        Build.Btn("CloseButton", panel, "errorClose", popup.CloseButtonPressed);
+        return popup.gameObject;
+    }
+
+    static GameObject MapPopupPrefab()
+    {
+        var popup = Build.Prefab("MapPopup").AddComponent<UIPopupMap>();
+        Transform panel = PopupPanel(popup);
+        popup.titleText = Build.Tmp("Title", panel);
+        popup.popupImage = Build.Ui<RawImage>("MapImage", panel);
+        popup.imageCollider = panel.gameObject.AddComponent<BoxCollider>();
+        popup.pointer = Build.Rect(Build.Ui<Image>("Pointer", popup.popupImage.transform));
+        Build.Trigger(popup.popupImage.gameObject, EventTriggerType.PointerEnter, popup.EnablePointer, true);
+        Build.Trigger(popup.popupImage.gameObject, EventTriggerType.PointerExit, popup.EnablePointer, false);
+        Build.Triggers(panel.gameObject, popup.Event_Click, null, popup.Event_Exit);
+        Arrows(popup, panel);
+
+        var pin = Build.Prefab("Pin").AddComponent<UIPin>();
+        pin.myTransform = (RectTransform)pin.transform;
+        pin.myButton = pin.gameObject.AddComponent<Button>();
+        pin.gameObject.AddComponent<Image>();
+        pin.normalPinColor = Color.white;
+        pin.normalPinColorHighlighted = Color.gray;
+        pin.currentPinColor = Color.red;
+        pin.currentPinColorHighlighted = Color.yellow;
+        Build.On(pin.myButton.onClick, pin.goToScene);
+        popup.pinPrefab = pin.gameObject;
+        return popup.gameObject;
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for UnityEngine.AndroidJavaClass/AndroidJavaObject (Unity engine): answers only the activity calls the scripts make.
+using System;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            if (fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))
+                return (T)(object)new AndroidJavaObject("com.unity3d.player.UnityPlayerActivity");
+            Debug.LogWarning("AndroidJavaObject: " + className + "." + fieldName + " is not available in the stand-in");
+            return default;
+        }
+
+        public T Call<T>(string methodName, params object[] args)
+        {
+            if (methodName == "moveTaskToBack")
+            {
+                Engine.SetPaused(true);
+                return typeof(T) == typeof(bool) ? (T)(object)true : default;
+            }
+            Debug.LogWarning("AndroidJavaObject: " + className + "." + methodName + " is not available in the stand-in");
+            return default;
+        }
+
+        public void Call(string methodName, params object[] args) => Call<object>(methodName, args);
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for UnityEngine.Application (Unity engine): an Android player whose URL opening and quitting are printed and recorded.
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+    }
+
+    public enum SystemLanguage
+    {
+        Afrikaans = 0, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
+        Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
+        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish,
+        Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
+        Hungarian = Hugarian
+    }
+
+    public static class Application
+    {
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static string persistentDataPath => Engine.DataPath;
+        public static SystemLanguage systemLanguage => Engine.SystemLanguage;
+        public static int targetFrameRate { get; set; } = -1;
+
+        public static void OpenURL(string url)
+        {
+            lock (Engine.OpenedUrls) Engine.OpenedUrls.Add(url);
+            Engine.WriteLine("OpenURL: " + url, null);
+        }
+
+        public static void Quit()
+        {
+            Engine.QuitCalled = true;
+            Engine.WriteLine("Quit", null);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for the Lean Touch plug-in (Lean.Touch): a tap of mouse button 0 or a new touch raises OnFingerTap.
+using System;
+using UnityEngine;
+
+namespace Lean.Touch
+{
+    public class LeanFinger
+    {
+        public int Index;
+        public Vector2 ScreenPosition;
+    }
+
+    public class LeanTouch : MonoBehaviour
+    {
+        public static event Action<LeanFinger> OnFingerTap;
+
+        internal static void ClearHandlers() => OnFingerTap = null;
+
+        void Update()
+        {
+            if (OnFingerTap == null) return;
+            if (Input.GetMouseButtonDown(0))
+                OnFingerTap(new LeanFinger { Index = -1, ScreenPosition = Input.mousePosition });
+            foreach (UnityEngine.Touch touch in Input.touches)
+                if (touch.phase == TouchPhase.Began)
+                    OnFingerTap(new LeanFinger { Index = touch.fingerId, ScreenPosition = touch.position });
+        }
+    }
+}
