@@ -38,11 +38,7 @@ public static class Build
     }
 
     /// Inactive at the scene's start.
-    public static T Off<T>(T component) where T : Component
-    {
-        Off(component.gameObject);
-        return component;
-    }
+    public static T Off<T>(T component) where T : Component => Off(component.gameObject).GetComponent<T>();
 
     public static GameObject Off(GameObject go)
     {
@@ -100,12 +96,7 @@ public static class Build
         return tmp;
     }
 
-    public static Text Text(string name, Transform parent, string text = "")
-    {
-        var label = Ui<Text>(name, parent);
-        label.text = text;
-        return label;
-    }
+    public static Text Text(string name, Transform parent) => Ui<Text>(name, parent);
 
     /// A button with an image and, when given, a label localized by key; a call set as in the inspector.
     public static Button Btn(string name, Transform parent, string labelKey = null, UnityAction call = null)
@@ -128,21 +119,18 @@ public static class Build
         UnityEventTools.AddStringPersistentListener(e, call, argument);
 
     /// An EventTrigger entry (the trigger added if missing) calling a method without arguments.
-    public static void Trigger(GameObject go, EventTriggerType type, UnityAction call)
-    {
-        var trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
-        var entry = new EventTrigger.Entry { eventID = type };
-        UnityEventTools.AddVoidPersistentListener(entry.callback, call);
-        trigger.triggers.Add(entry);
-    }
+    public static void Trigger(GameObject go, EventTriggerType type, UnityAction call) =>
+        UnityEventTools.AddVoidPersistentListener(Entry(go, type), call);
 
     /// An EventTrigger entry calling a method with a bool set as in the inspector.
-    public static void Trigger(GameObject go, EventTriggerType type, UnityAction<bool> call, bool argument)
+    public static void Trigger(GameObject go, EventTriggerType type, UnityAction<bool> call, bool argument) =>
+        UnityEventTools.AddBoolPersistentListener(Entry(go, type), call, argument);
+
+    static EventTrigger.TriggerEvent Entry(GameObject go, EventTriggerType type)
     {
-        var trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
         var entry = new EventTrigger.Entry { eventID = type };
-        UnityEventTools.AddBoolPersistentListener(entry.callback, call, argument);
-        trigger.triggers.Add(entry);
+        (go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>()).triggers.Add(entry);
+        return entry.callback;
     }
 
     /// Click, enter and exit entries.

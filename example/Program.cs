@@ -5,10 +5,6 @@ using UnityEngine;
 
 public static class Program
 {
-    const string Usage =
-        "usage: Example [--server URL] [--source resources|file|web] [--lang English|Italian]\n" +
-        "               [--permission granted|denied|ask] [--data DIR] [--link URL]";
-
     public static int Main(string[] args)
     {
         try
@@ -17,19 +13,16 @@ public static class Program
         }
         catch (ArgumentException e)
         {
-            Console.Error.WriteLine(e.Message);
-            Console.Error.WriteLine(Usage);
+            Console.Error.WriteLine(e.Message + "\noptions: --server URL, --source resources|file|web, --lang English|Italian,"
+                + " --permission granted|denied|ask, --data DIR, --link URL");
             return 2;
         }
         string line;
-        while (!Commands.Quitting && (line = Console.ReadLine()) != null)
-        {
-            Commands.Run(line);
-        }
+        while (!Commands.Quitting && (line = Console.ReadLine()) != null) Commands.Run(line);
         return 0;
     }
 
-    /// Applies the settings, registers the scenes and starts the player at scene 0 (startup). A link
+    /// Applies the settings, registers the scenes and starts the player at scene 0 (startup); a link
     /// is stored first, as the launcher does.
     public static void Boot(params string[] args)
     {
@@ -38,21 +31,18 @@ public static class Program
         var permission = AndroidRuntimePermissions.Permission.Granted;
         Scenes.Server = "http://127.0.0.1:8000/";
         Scenes.Source = TourManager.SourceType.resources;
-        for (int i = 0; i < args.Length; i++)
+        for (int i = 0; i < args.Length; i += 2)
         {
-            string value = i + 1 < args.Length ? args[i + 1] : throw new ArgumentException("missing value for " + args[i]);
-            switch (args[i++])
+            string value = i + 1 < args.Length ? args[i + 1] : throw new ArgumentException("no value for " + args[i]);
+            switch (args[i])
             {
                 case "--server": Scenes.Server = value.EndsWith("/") ? value : value + "/"; break;
                 case "--source": Scenes.Source = Parse<TourManager.SourceType>(value); break;
                 case "--lang": language = Parse<SystemLanguage>(value); break;
-                case "--permission":
-                    permission = value == "ask" ? AndroidRuntimePermissions.Permission.ShouldAsk
-                        : Parse<AndroidRuntimePermissions.Permission>(value);
-                    break;
+                case "--permission": permission = Parse<AndroidRuntimePermissions.Permission>(value == "ask" ? "ShouldAsk" : value); break;
                 case "--data": data = value; break;
                 case "--link": link = value; break;
-                default: throw new ArgumentException("unknown option " + args[i - 1]);
+                default: throw new ArgumentException("unknown option " + args[i]);
             }
         }
         Commands.Reset();
@@ -69,9 +59,7 @@ public static class Program
         Engine.Start();
     }
 
-    static T Parse<T>(string value) where T : struct
-    {
-        if (Enum.TryParse(value, true, out T result) && Enum.IsDefined(typeof(T), result)) return result;
-        throw new ArgumentException("bad value " + value + " for " + typeof(T).Name);
-    }
+    static T Parse<T>(string value) where T : struct =>
+        Enum.TryParse(value, true, out T result) && Enum.IsDefined(typeof(T), result)
+            ? result : throw new ArgumentException("bad value " + value + " for " + typeof(T).Name);
 }

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -13,36 +14,22 @@ public static partial class Scenes
         Build.EventSystem();
         Build.Obj<ResourcesLoader>("ResourcesLoader", null);
         var tour = Build.Obj<TourManager>("TourManager", null);
-        var input = Build.Obj<VRInputManager>("VRInputManager", null);
+        // The menu first: on Escape it sees cardboard mode before the input manager leaves it.
         var menu = Build.Obj<SceneMenu>("SceneMenu", null);
+        var input = Build.Obj<VRInputManager>("VRInputManager", null);
         menu.cardboard = input;
 
-        // The camera rig: touch look, the gaze pointer and, on a canvas in front of the eyes, the
-        // cursor, its timer and the pointer sprite.
-        var player = Build.Obj("Player", null);
-        var camera = Build.Obj<Camera>("MainCamera", player.transform, typeof(PointerPosition));
-        camera.gameObject.tag = "MainCamera";
-        var look = camera.gameObject.AddComponent<TouchLook>();
-        var cursorCanvas = Build.Ui<Canvas>("CursorCanvas", camera.transform).transform;
-        var cursor = Build.Ui<UICursor>("Cursor", cursorCanvas, typeof(Image));
-        Build.Fade(cursor.gameObject);
-        var timer = Build.Ui<UICursorTimer>("CursorTimer", cursorCanvas, typeof(Image));
-        var pointer = Build.Ui<Image>("PointerSprite", cursorCanvas);
+        var (camera, cursor, timer, pointer, hint) = Rig(Build.Obj("Player", null).transform, typeof(TouchLook));
         var scale = pointer.gameObject.AddComponent<PlatformConditionalScale>();
         scale.targetPlatform = RuntimePlatform.Android;
         scale.targetScale = new Vector3(0.5f, 0.5f, 0.5f);
-        var crosshair = Build.Off(Build.Ui<Image>("Crosshair", cursorCanvas));
+        var crosshair = Build.Off(Build.Ui<Image>("Crosshair", pointer.transform.parent));
 
         // The sphere: one renderer per eye.
         var sphere = Build.Obj("EquiSphere", null);
         Shader normal = Shader.Find("Tour/Equirectangular"), transition = Shader.Find("Tour/EquirectangularFade");
-        var left = Build.Obj<MeshRenderer>("LeftEye", sphere.transform);
-        left.sharedMaterial = new Material(normal);
-        var right = Build.Obj<MeshRenderer>("RightEye", sphere.transform);
-        right.sharedMaterial = new Material(normal);
-        var shader = Build.Obj<MeshRenderer>("FloorLogo", sphere.transform);
-        shader.sharedMaterial = new Material(normal);
-        var conditional = shader.gameObject.AddComponent<PlatformConditionalShader>();
+        MeshRenderer left = Renderer("LeftEye", sphere, normal), right = Renderer("RightEye", sphere, normal);
+        var conditional = Renderer("FloorLogo", sphere, normal).gameObject.AddComponent<PlatformConditionalShader>();
         conditional.targetPlatform = new List<RuntimePlatform> { RuntimePlatform.Android };
         conditional.targetShader = Shader.Find("Tour/Mobile");
 
@@ -50,7 +37,7 @@ public static partial class Scenes
         floor.gameObject.AddComponent<ResizeFloorCanvas>();
 
         // What follows the gaze: the loading indicator turns with the camera, the map hotspot keeps
-        // within reach of its yaw, the headset hint copies its rotation.
+        // within reach of its yaw.
         var gaze = Build.Ui<Canvas>("GazeCanvas", null);
         gaze.gameObject.AddComponent<CopyCameraRotation>();
         var loading = Build.At(Build.Ui<Image>("LoadingIndicator", gaze.transform), 0, 0, 3);
@@ -61,16 +48,7 @@ public static partial class Scenes
         map.wholePanel = map.GetComponent<CanvasGroup>();
         map.iconTransform = Build.Ui<Image>("MapIcon", map.transform).transform;
         Build.On(map.gameObject.AddComponent<Button>().onClick, map.toggleMap);
-        var hint = Build.Ui<Text>("HeadsetHint", null, typeof(Canvas));
-        hint.text = "Cardboard";
-        hint.gameObject.AddComponent<CopyRotation>().rotationSource = camera.transform;
-
-        var ui2d = Build.Ui<Canvas>("UI2DCanvas", null, typeof(GraphicRaycaster));
-        var root2d = Build.Ui("UIRoot2D", ui2d.transform);
-        menu.SceneNameLabel = Build.Text("SceneLabel", root2d.transform);
-        var cardboard = Build.Btn("CardboardButton", root2d.transform, null, input.SwitchToCardboard);
-        cardboard.gameObject.AddComponent<DisableIfVRUnsupported>();
-        var back = Build.Btn("BackToMenuButton", root2d.transform, "back", menu.BackToMenu);
+        var (ui2d, root2d, cardboard, back) = Ui2D(input.SwitchToCardboard, menu.BackToMenu, out menu.SceneNameLabel);
         var viewer2d = ModelViewer(Build.Ui<ModelViewer>("ModelViewer2D", ui2d.transform));
         var tutorial = Build.Ui<TutorialManager>("Tutorial", ui2d.transform);
         tutorial.welcomeDuration = 3;
@@ -82,12 +60,9 @@ public static partial class Scenes
             Build.Tmp("Text", panel.transform, steps[i]);
             tutorial.tutorials.Add(panel);
         }
-        var closePopups = Build.Btn("ClosePopup", ui2d.transform, "errorClose", tour.closePopups);
-        Build.Off(closePopups.gameObject);
-
-        var edit = Build.Ui<EditUIManager>("EditCanvas", null, typeof(Canvas));
+        var closePopups = Build.Off(Build.Btn("ClosePopup", ui2d.transform, "errorClose", tour.closePopups));
+        var edit = Build.Off(Build.Ui<EditUIManager>("EditCanvas", null, typeof(Canvas)));
         edit.hotspostTargetText = Build.Text("EditTarget", edit.transform);
-        Build.Off(edit.gameObject);
 
         var tools = Build.Obj<TakeScreenshot>("Tools", null);
         var normalizer = tools.gameObject.AddComponent<ImagePositionNormalizer>();
@@ -102,7 +77,7 @@ public static partial class Scenes
         input.cardboardButton = cardboard.gameObject;
         input.cursorTimer = timer;
         input.MainCamera = camera;
-        input.TouchCameraInput = look;
+        input.TouchCameraInput = camera.GetComponent<TouchLook>();
         input.raycaster2d = ui2d.GetComponent<GraphicRaycaster>();
         input.raycaster3d = floor.GetComponent<GvrPointerGraphicRaycaster>();
         input.UIRoot2D = root2d;
@@ -146,6 +121,39 @@ public static partial class Scenes
         tour.mapUIPrefab = MapPopupPrefab();
     }
 
+    /// The camera under the player rig, with its touch input, the gaze pointer and, on a canvas before
+    /// the eyes, the cursor, its timer and the pointer sprite; the headset hint copies its rotation.
+    static (Camera, UICursor, UICursorTimer, Image, Text) Rig(Transform player, System.Type touchInput)
+    {
+        var camera = Build.Obj<Camera>("MainCamera", player, typeof(PointerPosition), touchInput);
+        camera.gameObject.tag = "MainCamera";
+        var canvas = Build.Ui<Canvas>("CursorCanvas", camera.transform).transform;
+        var cursor = Build.Ui<UICursor>("Cursor", canvas, typeof(Image));
+        Build.Fade(cursor.gameObject);
+        var hint = Build.Ui<Text>("HeadsetHint", null, typeof(Canvas));
+        hint.text = "Cardboard";
+        hint.gameObject.AddComponent<CopyRotation>().rotationSource = camera.transform;
+        return (camera, cursor, Build.Ui<UICursorTimer>("CursorTimer", canvas, typeof(Image)), Build.Ui<Image>("PointerSprite", canvas), hint);
+    }
+
+    /// The 2D canvas and, in its root, the scene's label, the cardboard button and the menu button.
+    static (Canvas, GameObject, Button, Button) Ui2D(UnityAction toCardboard, UnityAction toMenu, out Text label)
+    {
+        var ui2d = Build.Ui<Canvas>("UI2DCanvas", null, typeof(GraphicRaycaster));
+        var root = Build.Ui("UIRoot2D", ui2d.transform).transform;
+        label = Build.Text("SceneLabel", root);
+        var cardboard = Build.Btn("CardboardButton", root, null, toCardboard);
+        cardboard.gameObject.AddComponent<DisableIfVRUnsupported>();
+        return (ui2d, root.gameObject, cardboard, Build.Btn("BackToMenuButton", root, "back", toMenu));
+    }
+
+    static MeshRenderer Renderer(string name, GameObject parent, Shader shader)
+    {
+        var renderer = Build.Obj<MeshRenderer>(name, parent.transform);
+        renderer.sharedMaterial = new Material(shader);
+        return renderer;
+    }
+
     static ModelViewer ModelViewer(ModelViewer viewer)
     {
         viewer.rotationSpeed = 90;
@@ -185,7 +193,14 @@ public static partial class Scenes
         return root;
     }
 
-    /// A popup's pivot and panel (the CanvasGroup that fades) under a new prefab; returns the panel.
+    /// A popup prefab with its pivot and panel (the CanvasGroup that fades), the panel as out.
+    static T Popup<T>(string name, out Transform panel) where T : UIPopupBase
+    {
+        var popup = Build.Prefab(name).AddComponent<T>();
+        panel = PopupPanel(popup);
+        return popup;
+    }
+
     static Transform PopupPanel(UIPopupBase popup)
     {
         var pivot = Build.Ui("Pivot", popup.transform);
@@ -206,26 +221,22 @@ public static partial class Scenes
 
     static GameObject DetailPopupPrefab()
     {
-        var popup = Build.Prefab("Popup").AddComponent<UIPopupObject>();
-        Transform panel = PopupPanel(popup);
+        var popup = Popup<UIPopupObject>("Popup", out Transform panel);
         popup.titleText = Build.Tmp("Title", panel);
         popup.popupImage = Build.Ui<RawImage>("Image", panel);
         popup.popupText = Build.Tmp("Text", panel);
         popup.popupCollider = panel.gameObject.AddComponent<BoxCollider>();
         Build.Triggers(panel.gameObject, popup.Event_Click, null, popup.Event_Exit);
-        var next = Build.Ui<Image>("NextArrow", panel).gameObject;
-        Build.Triggers(next, popup.Next_Event_Click, popup.Next_Event_MouseEnter, popup.Next_Event_MouseExit);
-        var previous = Build.Ui<Image>("PrevArrow", panel).gameObject;
-        Build.Triggers(previous, popup.Prev_Event_Click, popup.Prev_Event_MouseEnter, popup.Prev_Event_MouseExit);
-        popup.nextArrow = next;
-        popup.previousArrow = previous;
+        popup.nextArrow = Build.Ui<Image>("NextArrow", panel).gameObject;
+        Build.Triggers(popup.nextArrow, popup.Next_Event_Click, popup.Next_Event_MouseEnter, popup.Next_Event_MouseExit);
+        popup.previousArrow = Build.Ui<Image>("PrevArrow", panel).gameObject;
+        Build.Triggers(popup.previousArrow, popup.Prev_Event_Click, popup.Prev_Event_MouseEnter, popup.Prev_Event_MouseExit);
         return popup.gameObject;
     }
 
     static GameObject DetailPopup2DPrefab()
     {
-        var popup = Build.Prefab("Popup2D").AddComponent<UIPopupObject2d>();
-        Transform panel = PopupPanel(popup);
+        var popup = Popup<UIPopupObject2d>("Popup2D", out Transform panel);
         popup.titleText = Build.Tmp("Title", panel);
         popup.imageRootTransform = Build.Rect(Build.Size(Build.Ui<Image>("ImageRoot", panel), 800, 600));
         popup.imageRootObject = popup.imageRootTransform.gameObject;
@@ -239,8 +250,7 @@ public static partial class Scenes
 
     static GameObject ModelPopupPrefab()
     {
-        var popup = Build.Prefab("ModelPopup").AddComponent<UIPopupModel>();
-        Transform panel = PopupPanel(popup);
+        var popup = Popup<UIPopupModel>("ModelPopup", out Transform panel);
         popup.titleText = Build.Tmp("Title", panel);
         popup.textBackground = Build.Ui<Image>("TextBackground", panel).gameObject;
         popup.popupText = Build.Tmp("Text", popup.textBackground.transform);
@@ -254,8 +264,7 @@ public static partial class Scenes
 
     static GameObject ModelPopup2DPrefab()
     {
-        var popup = Build.Prefab("ModelPopup2D").AddComponent<UIPopupModel2d>();
-        Transform panel = PopupPanel(popup);
+        var popup = Popup<UIPopupModel2d>("ModelPopup2D", out Transform panel);
         popup.titleText = Build.Tmp("Title", panel);
         popup.textBackground = Build.Ui<Image>("TextBackground", panel).gameObject;
         popup.popupText = Build.Tmp("Text", popup.textBackground.transform);
@@ -276,8 +285,7 @@ public static partial class Scenes
 
     static GameObject MapPopupPrefab()
     {
-        var popup = Build.Prefab("MapPopup").AddComponent<UIPopupMap>();
-        Transform panel = PopupPanel(popup);
+        var popup = Popup<UIPopupMap>("MapPopup", out Transform panel);
         popup.titleText = Build.Tmp("Title", panel);
         popup.popupImage = Build.Ui<RawImage>("MapImage", panel);
         popup.imageCollider = panel.gameObject.AddComponent<BoxCollider>();

@@ -12,22 +12,13 @@ public static partial class Scenes
         Build.EventSystem();
         var manager = Build.Obj<Tour3DManager>("Tour3DManager", null);
         var teleport = Build.Obj<TeleportManager>("TeleportManager", null);
-        var input = Build.Obj<VR3DInputManager>("VR3DInputManager", null);
         var menu = Build.Obj<Scene3DMenu>("Scene3DMenu", null);
+        var input = Build.Obj<VR3DInputManager>("VR3DInputManager", null);
         menu.cardboard = input;
 
-        // The rig the tour moves to a destination, with the camera, its cursor and the anchor where
-        // the 3D popup opens.
         var player = Build.Obj("Player", null);
-        var camera = Build.Obj<Camera>("MainCamera", player.transform, typeof(PointerPosition));
-        camera.gameObject.tag = "MainCamera";
+        var (camera, cursor, timer, pointer, hint) = Rig(player.transform, typeof(Lean.Touch.LeanTouch));
         camera.transform.localPosition = new Vector3(0, 1.6f, 0);
-        var look = camera.gameObject.AddComponent<TouchLook>();
-        var cursorCanvas = Build.Ui<Canvas>("CursorCanvas", camera.transform).transform;
-        var cursor = Build.Ui<UICursor>("Cursor", cursorCanvas, typeof(Image));
-        Build.Fade(cursor.gameObject);
-        var timer = Build.Ui<UICursorTimer>("CursorTimer", cursorCanvas, typeof(Image));
-        var pointer = Build.Ui<Image>("PointerSprite", cursorCanvas);
         var anchor = Build.At(Build.Obj<Transform>("PopupAnchor", camera.transform), 0, 0, 2);
 
         Vector3[] places = { new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(10, 0, 10) };
@@ -50,15 +41,7 @@ public static partial class Scenes
             new UIHotspot3dObject.PopupPage { Text = "Il soffitto affrescato", TextEn = "The frescoed ceiling" },
         };
 
-        var ui2d = Build.Ui<Canvas>("UI2DCanvas", null, typeof(GraphicRaycaster));
-        var root2d = Build.Ui("UIRoot2D", ui2d.transform);
-        menu.SceneNameLabel = Build.Text("SceneLabel", root2d.transform);
-        var cardboard = Build.Btn("CardboardButton", root2d.transform, null, input.SwitchToCardboard);
-        cardboard.gameObject.AddComponent<DisableIfVRUnsupported>();
-        var back = Build.Btn("BackToMenuButton", root2d.transform, "back", menu.BackToMenu);
-        var hint = Build.Ui<Text>("HeadsetHint", null, typeof(Canvas));
-        hint.text = "Cardboard";
-        hint.gameObject.AddComponent<CopyRotation>().rotationSource = camera.transform;
+        var (ui2d, root2d, cardboard, back) = Ui2D(input.SwitchToCardboard, menu.BackToMenu, out menu.SceneNameLabel);
 
         var popup2D = Build.Ui<UI3DScenePopup2D>("Popup2D", ui2d.transform);
         popup2D.fadeCurve = Build.Curve();
@@ -89,7 +72,7 @@ public static partial class Scenes
         input.cardboardButton = cardboard.gameObject;
         input.cursorTimer = timer;
         input.MainCamera = camera;
-        input.TouchCameraInput = look;
+        input.TouchCameraInput = camera.GetComponent<Lean.Touch.LeanTouch>();
         input.raycaster2d = ui2d.GetComponent<GraphicRaycaster>();
         input.raycaster3d = popup3D.GetComponent<GvrPointerGraphicRaycaster>();
         input.UIRoot2D = root2d;

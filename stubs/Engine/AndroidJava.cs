@@ -20,6 +20,7 @@ namespace UnityEngine
         {
             if (methodName == "moveTaskToBack")
             {
+                Debug.Log("Android: moveTaskToBack, the app goes to the background");
                 Engine.SetPaused(true);
                 return typeof(T) == typeof(bool) ? (T)(object)true : default;
             }

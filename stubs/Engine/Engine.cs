@@ -85,6 +85,7 @@ namespace UnityEngine
             Time.now = 0; Time.frames = 0; Time.levelLoadTime = 0;
             Input.Clear();
             Resources.ClearCache();
+            RestStandIns.Reset();
             lock (Log) Log.Clear();
             lock (OpenedUrls) OpenedUrls.Clear();
             QuitCalled = false;

@@ -18,7 +18,13 @@ public class GoogleAnalyticsV4 : MonoBehaviour
 
     public static GoogleAnalyticsV4 getInstance() => instance;
 
-    void Awake() => instance = this;
+    // One instance lives across scene loads; a later copy removes itself.
+    void Awake()
+    {
+        if (instance != null) { Destroy(gameObject); return; }
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
 
     public void LogScreen(string title) => Debug.Log("GoogleAnalytics screen: " + title);
 
