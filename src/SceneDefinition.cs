@@ -233,6 +233,9 @@ public class SceneDefinition
         XmlNode sceneNode = xmlDoc.CreateElement("scene");
         XMLUtils.appendAttribute(xmlDoc, sceneNode, "map", this.mapTag);
         XMLUtils.appendAttribute(xmlDoc, sceneNode, "pin", this.pinTag);
+        XMLUtils.appendAttribute(xmlDoc, sceneNode, "xtilt", this.sceneTilt.x);
+        XMLUtils.appendAttribute(xmlDoc, sceneNode, "ytilt", this.sceneTilt.y);
+        XMLUtils.appendAttribute(xmlDoc, sceneNode, "ztilt", this.sceneTilt.z);
 
         XmlNode imageNode = xmlDoc.CreateElement("image"); // create new XML node
         XMLUtils.appendAttribute(xmlDoc, imageNode, "src", GetLocalPath(this.leftImageFile));
@@ -284,6 +287,7 @@ public class SceneDefinition
                 XMLUtils.appendAttribute(xmlDoc, popupNode, "type", (int)popup.type);
                 XMLUtils.appendAttribute(xmlDoc, popupNode, "size", popup.size);
                 XMLUtils.appendAttribute(xmlDoc, popupNode, "scale", popup.objectScale);
+                XMLUtils.appendAttribute(xmlDoc, popupNode, "orientation", (popup.orientation == PopupDefinition.OrientationType.Horizontal) ? "horizontal" : "vertical");
 
                 if (!string.IsNullOrEmpty(popup.imageName))
                 {
@@ -305,6 +309,13 @@ public class SceneDefinition
                         XMLUtils.appendAttribute(xmlDoc, imageChildNode, "height", popup.imageHeight);
                     }
                     popupNode.AppendChild(imageChildNode);
+                }
+
+                if (!string.IsNullOrEmpty(popup.modelName))
+                {
+                    XmlNode modelChildNode = xmlDoc.CreateElement("model"); // create new XML node
+                    XMLUtils.appendAttribute(xmlDoc, modelChildNode, "src", GetLocalPath(popup.modelName));
+                    popupNode.AppendChild(modelChildNode);
                 }
 
                 if (popup.text != null)

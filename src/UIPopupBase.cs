@@ -46,7 +46,7 @@ public abstract class UIPopupBase : MonoBehaviour
 		set
 		{
 			if (myDefinition == null) return;
-			_currentDefinitionIndex = Mathf.Clamp(value, 0, myDefinition.Count);
+			_currentDefinitionIndex = Mathf.Clamp(value, 0, myDefinition.Count - 1);
 		}
 	}
 	protected int _currentDefinitionIndex = 0;

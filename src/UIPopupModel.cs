@@ -55,7 +55,7 @@ public class UIPopupModel : UIPopupBase
 		set
 		{
 			if (myDefinition == null) return;
-			_currentDefinitionIndex = Mathf.Clamp(value, 0, myDefinition.Count);
+			_currentDefinitionIndex = Mathf.Clamp(value, 0, myDefinition.Count - 1);
 
 			if (myHotspot != null)
 				myHotspot.lastPopupIndex = _currentDefinitionIndex;

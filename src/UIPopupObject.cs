@@ -68,7 +68,7 @@ public class UIPopupObject : UIPopupBase {
         get{return _currentDefinitionIndex;}
         set{
             if(myDefinition == null) return;
-            _currentDefinitionIndex =  Mathf.Clamp(value,0,myDefinition.Count);
+            _currentDefinitionIndex =  Mathf.Clamp(value,0,myDefinition.Count - 1);
             if (myHotspot!=null)
                 myHotspot.lastPopupIndex = _currentDefinitionIndex;
         }

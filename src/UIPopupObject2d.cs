@@ -64,7 +64,7 @@ public class UIPopupObject2d : UIPopupBase {
         get{return _currentDefinitionIndex;}
         set{
             if(myDefinition == null) return;
-            _currentDefinitionIndex =  Mathf.Clamp(value,0,myDefinition.Count);
+            _currentDefinitionIndex =  Mathf.Clamp(value,0,myDefinition.Count - 1);
             if (myHotspot!=null)
                 myHotspot.lastPopupIndex = _currentDefinitionIndex;
         }
