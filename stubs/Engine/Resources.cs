@@ -60,33 +60,9 @@ namespace UnityEngine
                 tex.LoadImage(File.ReadAllBytes(file));
                 return tex;
             }
-            if (ext == ".wav" && Wants(type, typeof(AudioClip))) return LoadWav(file, name);
+            if (ext == ".wav" && Wants(type, typeof(AudioClip))) return AudioClip.FromWav(name, File.ReadAllBytes(file));
             if (ext == ".prefab" && Wants(type, typeof(GameObject))) return Engine.NewPrefab(name);
             return null;
-        }
-
-        // Reads the RIFF/WAVE header: channels, sample rate, bits per sample and the data chunk size.
-        static AudioClip LoadWav(string file, string name)
-        {
-            byte[] b = File.ReadAllBytes(file);
-            if (b.Length < 12 || Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || Encoding.ASCII.GetString(b, 8, 4) != "WAVE") return null;
-            int channels = 1, rate = 44100, bits = 16, dataSize = -1;
-            for (int p = 12; p + 8 <= b.Length;)
-            {
-                string id = Encoding.ASCII.GetString(b, p, 4);
-                int size = BitConverter.ToInt32(b, p + 4);
-                if (id == "fmt " && p + 24 <= b.Length)
-                {
-                    channels = BitConverter.ToInt16(b, p + 10);
-                    rate = BitConverter.ToInt32(b, p + 12);
-                    bits = BitConverter.ToInt16(b, p + 22);
-                }
-                else if (id == "data") { dataSize = Math.Min(size, b.Length - p - 8); break; }
-                p += 8 + size + (size & 1);
-            }
-            if (dataSize < 0 || channels <= 0 || bits <= 0) return null;
-            int samples = dataSize / (channels * Math.Max(1, bits / 8));
-            return AudioClip.Create(name, samples, channels, rate, false);
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load<T>(path));
