@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.AndroidJavaClass/AndroidJavaObject (Unity engine): answers only the activity calls the scripts make.
-using System;
-
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
@@ -27,9 +25,6 @@ namespace UnityEngine
             Debug.LogWarning("AndroidJavaObject: " + className + "." + methodName + " is not available in the stand-in");
             return default;
         }
-
-        public void Call(string methodName, params object[] args) => Call<object>(methodName, args);
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

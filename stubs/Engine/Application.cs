@@ -3,8 +3,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+        IPhonePlayer = 8, Android = 11
     }
 
     public enum SystemLanguage
@@ -20,7 +19,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
-        public static bool isPlaying => true;
         public static string persistentDataPath => Engine.DataPath;
         public static SystemLanguage systemLanguage => Engine.SystemLanguage;
         public static int targetFrameRate { get; set; } = -1;

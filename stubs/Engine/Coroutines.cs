@@ -55,9 +55,7 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        float progressValue;
-        public virtual bool isDone { get; protected internal set; }
-        public virtual float progress { get => isDone ? 1f : progressValue; protected internal set => progressValue = value; }
+        public virtual bool isDone { get; }
     }
 
     public class ResourceRequest : AsyncOperation

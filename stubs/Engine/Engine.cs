@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly List<(Object obj, double due)> destroyQueue = new List<(Object, double)>();
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static int pendingScene = -1;
-        static Scene activeScene = new Scene("", -1);
+        static Scene activeScene = new Scene("");
         static bool inFrame;
         static string dataPath, resourcesPath;
         internal static int suspend;   // > 0 while a scene or a clone is being put together: no messages yet
@@ -28,11 +28,7 @@ namespace UnityEngine
         public static bool Paused { get; private set; }
         public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
 
-        public static string ResourcesPath
-        {
-            get => resourcesPath ??= FindResources();
-            set => resourcesPath = value;
-        }
+        public static string ResourcesPath => resourcesPath ??= FindResources();
 
         internal static string DataPath
         {
@@ -81,7 +77,7 @@ namespace UnityEngine
             routines.Clear();
             destroyQueue.Clear();
             scenes.Clear();
-            activeScene = new Scene("", -1);
+            activeScene = new Scene("");
             Time.now = 0; Time.frames = 0; Time.levelLoadTime = 0;
             Input.Clear();
             Resources.ClearCache();
@@ -201,7 +197,6 @@ namespace UnityEngine
 
         // ---- scenes ----
 
-        internal static int SceneCount => scenes.Count;
         internal static Scene ActiveScene => activeScene;
         internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 
@@ -222,7 +217,7 @@ namespace UnityEngine
             pendingScene = -1;
             foreach (var g in objects.ToArray())
                 if (g.IsLive && g.transform.parent == null && !g.dontDestroyOnLoad) DestroyNow(g);
-            activeScene = new Scene(scenes[index].name, index);
+            activeScene = new Scene(scenes[index].name);
             Time.levelLoadTime = Time.now;
             var before = new HashSet<GameObject>(objects);
             suspend++;

@@ -3,16 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1 }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -23,7 +18,6 @@ namespace UnityEngine
         static HashSet<string> current = new HashSet<string>(), previous = new HashSet<string>(), pressedNow = new HashSet<string>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] nextTouches = new Touch[0], frameTouches = new Touch[0];
-        static Vector3 mousePos;
 
         static string Key(KeyCode k) => "key:" + k;
         static string Button(string b) => "button:" + b;
@@ -33,11 +27,8 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { lock (held) pressNext.Add(Key(key)); }
         public static void SetKey(KeyCode key, bool down) { lock (held) { if (down) held.Add(Key(key)); else held.Remove(Key(key)); } }
         public static void PressButton(string name) { lock (held) pressNext.Add(Button(name)); }
-        public static void SetButton(string name, bool down) { lock (held) { if (down) held.Add(Button(name)); else held.Remove(Button(name)); } }
         public static void SetAxis(string name, float value) { lock (held) axes[name] = value; }
         public static void Tap() { lock (held) pressNext.Add(Mouse0); }
-        public static void SetMouseButton(bool down) { lock (held) { if (down) held.Add(Mouse0); else held.Remove(Mouse0); } }
-        public static void SetMousePosition(Vector3 position) { mousePos = position; }
         public static void SetTouches(params Touch[] touches) { lock (held) nextTouches = touches ?? new Touch[0]; }
 
         // Called by the engine at the start of each frame.
@@ -62,30 +53,18 @@ namespace UnityEngine
                 held.Clear(); pressNext.Clear(); axes.Clear();
                 current = new HashSet<string>(); previous = new HashSet<string>(); pressedNow = new HashSet<string>();
                 nextTouches = frameTouches = new Touch[0];
-                mousePos = Vector3.zero;
             }
         }
 
         static bool Down(string id) => pressedNow.Contains(id) || (current.Contains(id) && !previous.Contains(id));
-        static bool Up(string id) => previous.Contains(id) && !current.Contains(id);
 
         public static bool GetKey(KeyCode key) => current.Contains(Key(key));
         public static bool GetKeyDown(KeyCode key) => Down(Key(key));
-        public static bool GetKeyUp(KeyCode key) => Up(Key(key));
         public static bool GetButton(string buttonName) => current.Contains(Button(buttonName));
         public static bool GetButtonDown(string buttonName) => Down(Button(buttonName));
-        public static bool GetButtonUp(string buttonName) => Up(Button(buttonName));
         public static float GetAxis(string axisName) { lock (held) return axes.TryGetValue(axisName, out var v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetMouseButton(int button) => button == 0 && current.Contains(Mouse0);
         public static bool GetMouseButtonDown(int button) => button == 0 && Down(Mouse0);
-        public static bool GetMouseButtonUp(int button) => button == 0 && Up(Mouse0);
-        public static Vector3 mousePosition => mousePos;
         public static Touch[] touches => (Touch[])frameTouches.Clone();
-        public static int touchCount => frameTouches.Length;
-        public static Touch GetTouch(int index) => frameTouches[index];
-        public static bool anyKey => current.Count > 0;
-        public static bool anyKeyDown => pressedNow.Count > 0 || current.Count > previous.Count;
     }
 
     public enum KeyCode

@@ -35,17 +35,11 @@ namespace UnityEngine
         static T Get<T>(string key, T defaultValue) { lock (values) return values.TryGetValue(key, out var v) && v is T t ? t : defaultValue; }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static int GetInt(string key) => Get(key, 0);
         public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-        public static float GetFloat(string key) => Get(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
-        public static string GetString(string key) => Get(key, "");
         public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
         public static bool HasKey(string key) { lock (values) return values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (values) values.Remove(key); Save(); }
-        public static void DeleteAll() { lock (values) values.Clear(); Save(); }
 
         // Written on every change as well, so settings survive a killed player as on a device.
         public static void Save()

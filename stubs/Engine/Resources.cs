@@ -10,11 +10,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => (byte[])data.Clone();
         public override string ToString() => text;
     }
 
@@ -27,7 +25,6 @@ namespace UnityEngine
         internal static void ClearCache() { lock (cache) cache.Clear(); }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (string.IsNullOrEmpty(path)) return null;
@@ -66,8 +63,6 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load<T>(path));
-        public static ResourceRequest LoadAsync(string path) => new ResourceRequest(Load(path));
-        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(Load(path, type));
 
         // The asset is dropped from memory; a later Load reads it again.
         public static void UnloadAsset(Object assetToUnload)
@@ -75,7 +70,5 @@ namespace UnityEngine
             if (ReferenceEquals(assetToUnload, null)) return;
             lock (cache) foreach (var k in cache.Where(kv => ReferenceEquals(kv.Value, assetToUnload)).Select(kv => kv.Key).ToList()) cache.Remove(k);
         }
-
-        public static AsyncOperation UnloadUnusedAssets() => new ResourceRequest(null);
     }
 }

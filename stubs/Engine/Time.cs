@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public static float time => (float)now;
         public static float deltaTime => FrameStep;
-        public static float unscaledTime => (float)now;
-        public static float unscaledDeltaTime => FrameStep;
         public static float realtimeSinceStartup => (float)now;
         public static float timeSinceLevelLoad => (float)(now - levelLoadTime);
         public static int frameCount => frames;

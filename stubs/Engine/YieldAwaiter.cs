@@ -7,7 +7,6 @@ namespace UnityEngine
     public static class YieldInstructionAwaiterExtensions
     {
         public static YieldAwaiter GetAwaiter(this YieldInstruction instruction) => new YieldAwaiter(instruction);
-        public static YieldAwaiter GetAwaiter(this CustomYieldInstruction instruction) => new YieldAwaiter(instruction);
     }
 
     public readonly struct YieldAwaiter : INotifyCompletion

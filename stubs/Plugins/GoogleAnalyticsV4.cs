@@ -3,13 +3,10 @@ using UnityEngine;
 
 public class EventHitBuilder
 {
-    internal string category = "", action = "", label = "";
-    internal long value;
+    internal string category = "", action = "";
 
     public EventHitBuilder SetEventCategory(string eventCategory) { category = eventCategory; return this; }
     public EventHitBuilder SetEventAction(string eventAction) { action = eventAction; return this; }
-    public EventHitBuilder SetEventLabel(string eventLabel) { label = eventLabel; return this; }
-    public EventHitBuilder SetEventValue(long eventValue) { value = eventValue; return this; }
 }
 
 public class GoogleAnalyticsV4 : MonoBehaviour
@@ -31,5 +28,5 @@ public class GoogleAnalyticsV4 : MonoBehaviour
     public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value) =>
         Debug.Log("GoogleAnalytics event: " + eventCategory + " / " + eventAction + " / " + eventLabel + " / " + value);
 
-    public void LogEvent(EventHitBuilder builder) => LogEvent(builder.category, builder.action, builder.label, builder.value);
+    public void LogEvent(EventHitBuilder builder) => LogEvent(builder.category, builder.action, "", 0);
 }

@@ -4,11 +4,7 @@ using UnityEngine;
 
 namespace Lean.Touch
 {
-    public class LeanFinger
-    {
-        public int Index;
-        public Vector2 ScreenPosition;
-    }
+    public class LeanFinger { }
 
     public class LeanTouch : MonoBehaviour
     {
@@ -20,10 +16,10 @@ namespace Lean.Touch
         {
             if (OnFingerTap == null) return;
             if (Input.GetMouseButtonDown(0))
-                OnFingerTap(new LeanFinger { Index = -1, ScreenPosition = Input.mousePosition });
+                OnFingerTap(new LeanFinger());
             foreach (UnityEngine.Touch touch in Input.touches)
                 if (touch.phase == TouchPhase.Began)
-                    OnFingerTap(new LeanFinger { Index = touch.fingerId, ScreenPosition = touch.position });
+                    OnFingerTap(new LeanFinger());
         }
     }
 }

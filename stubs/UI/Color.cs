@@ -12,11 +12,7 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
         public static Color white => new Color(1, 1, 1, 1);
-        public static Color black => new Color(0, 0, 0, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
         public static Color red => new Color(1, 0, 0, 1);
-        public static Color green => new Color(0, 1, 0, 1);
-        public static Color blue => new Color(0, 0, 1, 1);
         public static Color yellow => new Color(1, 0.92156863f, 0.015686275f, 1);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
 
@@ -29,13 +25,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct LayerMask
-    {
-        public int value { get; set; }
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int bits) => new LayerMask { value = bits };
-    }
+    public struct LayerMask { }
 
     [Serializable]
     public struct Keyframe
@@ -45,7 +35,6 @@ namespace UnityEngine
         public float inTangent { get; set; }
         public float outTangent { get; set; }
 
-        public Keyframe(float time, float value) : this(time, value, 0, 0) { }
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
@@ -59,29 +48,16 @@ namespace UnityEngine
         [SerializeField] Keyframe[] m_Keys = new Keyframe[0];
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => (Keyframe[])m_Keys.Clone();
-            set
-            {
-                m_Keys = (Keyframe[])(value ?? new Keyframe[0]).Clone();
-                Array.Sort(m_Keys, (x, y) => x.time.CompareTo(y.time));
-            }
+            m_Keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
+            Array.Sort(m_Keys, (x, y) => x.time.CompareTo(y.time));
         }
-
-        public int length => m_Keys.Length;
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float slope = timeEnd == timeStart ? 0 : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, slope), new Keyframe(timeEnd, valueEnd, slope, 0));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
 
         public float Evaluate(float time)

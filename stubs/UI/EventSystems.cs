@@ -25,15 +25,9 @@ namespace UnityEngine.EventSystems
                 systems.RemoveAll(s => s == null);
                 return systems.Count > 0 ? systems[0] : null;
             }
-            set
-            {
-                systems.Remove(value);
-                if (value != null) systems.Insert(0, value);
-            }
         }
 
         public bool IsPointerOverGameObject() => pointerOverUI;
-        public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
 
         void OnEnable()
         {
@@ -55,9 +49,7 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
-        UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14,
-        Submit = 15, Cancel = 16
+        PointerEnter = 0, PointerExit = 1, PointerClick = 4
     }
 
     public class EventTrigger : MonoBehaviour
@@ -74,7 +66,7 @@ namespace UnityEngine.EventSystems
 
         [SerializeField] List<Entry> m_Delegates = new List<Entry>();
 
-        public List<Entry> triggers { get => m_Delegates; set => m_Delegates = value; }
+        public List<Entry> triggers => m_Delegates;
 
         void Execute(EventTriggerType id, BaseEventData eventData)
         {

@@ -12,27 +12,24 @@ namespace UnityEngine.Events
     [Serializable]
     public class PersistentCall
     {
-        internal enum Mode { Void, Dynamic, Bool, Int, Float, String }
+        internal enum Mode { Void, Bool, Int, String }
 
         [SerializeField] internal Object target;
         [SerializeField] internal string methodName;
         [SerializeField] internal Mode mode;
         [SerializeField] internal bool boolArgument;
         [SerializeField] internal int intArgument;
-        [SerializeField] internal float floatArgument;
         [SerializeField] internal string stringArgument;
 
-        internal void Invoke(Type dynamicType, object dynamicArgument)
+        internal void Invoke()
         {
             if (target == null) return;
             object[] args;
             Type[] types;
             switch (mode)
             {
-                case Mode.Dynamic: types = new[] { dynamicType }; args = new[] { dynamicArgument }; break;
                 case Mode.Bool: types = new[] { typeof(bool) }; args = new object[] { boolArgument }; break;
                 case Mode.Int: types = new[] { typeof(int) }; args = new object[] { intArgument }; break;
-                case Mode.Float: types = new[] { typeof(float) }; args = new object[] { floatArgument }; break;
                 case Mode.String: types = new[] { typeof(string) }; args = new object[] { stringArgument }; break;
                 default: types = Type.EmptyTypes; args = new object[0]; break;
             }
@@ -49,44 +46,22 @@ namespace UnityEngine.Events
     {
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-
-        protected void InvokePersistent(Type dynamicType, object argument)
+        protected void InvokePersistent()
         {
-            foreach (PersistentCall call in m_PersistentCalls.ToArray()) call.Invoke(dynamicType, argument);
+            foreach (PersistentCall call in m_PersistentCalls.ToArray()) call.Invoke();
         }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        readonly List<UnityAction> calls = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-
-        public void Invoke()
-        {
-            InvokePersistent(null, null);
-            foreach (UnityAction call in calls.ToArray()) call();
-        }
+        public void Invoke() => InvokePersistent();
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(typeof(T0), arg0);
-            foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent();
     }
 }
 
@@ -100,13 +75,10 @@ namespace UnityEditor.Events
     {
         public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) => Add(unityEvent, call, PersistentCall.Mode.Void);
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) => Add(unityEvent, call, PersistentCall.Mode.Void);
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) => Add(unityEvent, call, PersistentCall.Mode.Dynamic);
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) =>
             Add(unityEvent, call, PersistentCall.Mode.Bool).boolArgument = argument;
         public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument) =>
             Add(unityEvent, call, PersistentCall.Mode.Int).intArgument = argument;
-        public static void AddFloatPersistentListener(UnityEventBase unityEvent, UnityAction<float> call, float argument) =>
-            Add(unityEvent, call, PersistentCall.Mode.Float).floatArgument = argument;
         public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument) =>
             Add(unityEvent, call, PersistentCall.Mode.String).stringArgument = argument;
 

@@ -5,9 +5,9 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-    public enum StereoTargetEyeMask { None = 0, Left = 1, Right = 2, Both = 3 }
+    public enum TextureFormat { RGBA32 = 4, DXT1 = 10 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum StereoTargetEyeMask { None = 0, Both = 3 }
 
     public class Texture : Object
     {
@@ -21,14 +21,11 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public TextureFormat format { get; private set; }
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
         }
 
         /// Takes the size from the PNG (IHDR) or JPEG (SOF) header; other data leaves the 8x8 error texture and returns false.
@@ -39,7 +36,6 @@ namespace UnityEngine
             {
                 width = w;
                 height = h;
-                format = TextureFormat.RGBA32;
                 return true;
             }
             width = height = 8;
@@ -91,13 +87,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+            return new Sprite { name = texture != null ? texture.name : "" };
         }
     }
 
@@ -120,9 +112,7 @@ namespace UnityEngine
         [SerializeField] Shader m_Shader;
         [SerializeField] string[] m_Keywords = new string[0];
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        readonly Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
 
         public Material(Shader shader) { m_Shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source)
@@ -131,9 +121,7 @@ namespace UnityEngine
             m_Shader = source.m_Shader;
             m_Keywords = (string[])source.m_Keywords.Clone();
             foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
-            foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
             foreach (var kv in source.offsets) offsets[kv.Key] = kv.Value;
-            foreach (var kv in source.scales) scales[kv.Key] = kv.Value;
         }
 
         public Shader shader { get => m_Shader; set => m_Shader = value; }
@@ -141,12 +129,10 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) => textures[name] = value;
         public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
-        public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
+        public void SetFloat(string name, float value) { }
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
         public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
-        public void SetTextureScale(string name, Vector2 value) => scales[name] = value;
-        public Vector2 GetTextureScale(string name) => scales.TryGetValue(name, out var v) ? v : Vector2.one;
+        public void SetTextureScale(string name, Vector2 value) { }
     }
 
     public class Renderer : Component
@@ -154,9 +140,6 @@ namespace UnityEngine
         static readonly ConditionalWeakTable<Material, Renderer> instanceOwner = new ConditionalWeakTable<Material, Renderer>();
 
         [SerializeField] Material m_Material;
-        [SerializeField] bool m_Enabled = true;
-
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
         public Material sharedMaterial { get => m_Material; set => m_Material = value; }
 
@@ -187,13 +170,10 @@ namespace UnityEngine
     {
         [SerializeField] StereoTargetEyeMask m_StereoTargetEye = StereoTargetEyeMask.Both;
 
-        public StereoTargetEyeMask stereoTargetEye { get => m_StereoTargetEye; set => m_StereoTargetEye = value; }
+        public StereoTargetEyeMask stereoTargetEye => m_StereoTargetEye;
 
         /// The enabled cameras on active objects.
         public static Camera[] allCameras =>
             Array.FindAll(FindObjectsOfType<Camera>(), c => c.enabled && c.gameObject.activeInHierarchy);
-
-        /// The first enabled camera tagged "MainCamera".
-        public static Camera main => Array.Find(allCameras, c => c.CompareTag("MainCamera"));
     }
 }

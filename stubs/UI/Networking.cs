@@ -64,7 +64,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         readonly Download download;
 
@@ -73,9 +73,6 @@ namespace UnityEngine
         public string url => download.url;
         public bool isDone => download.isDone;
         public override bool keepWaiting => !download.isDone;
-        public byte[] bytes => isDone ? download.bytes ?? new byte[0] : new byte[0];
-        public string text => isDone ? download.text : "";
-        public string error => isDone ? download.error : null;
 
         public void LoadImageIntoTexture(Texture2D texture)
         {
@@ -89,11 +86,7 @@ namespace UnityEngine
             return clip;
         }
 
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false);
-
         public static string UnEscapeURL(string s) => System.Net.WebUtility.UrlDecode(s);
-
-        public void Dispose() { }
     }
 
     /// A text file with one asset name per line; each asset is an empty placeholder prefab of that name.
@@ -122,8 +115,6 @@ namespace UnityEngine
             loaded[source] = bundle;
             return bundle;
         }
-
-        public string[] GetAllAssetNames() => (string[])assetNames.Clone();
 
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name) as T;
 
@@ -166,7 +157,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public bool isDone => download != null && download.isDone;
         public string error => isDone ? download.error : null;
-        public long responseCode => isDone ? download.responseCode : 0;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

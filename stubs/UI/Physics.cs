@@ -5,16 +5,14 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
 
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool enabled => m_Enabled;
     }
 
     public class BoxCollider : Collider
     {
         [SerializeField] Vector3 m_Size = Vector3.one;
-        [SerializeField] Vector3 m_Center;
 
         public Vector3 size { get => m_Size; set => m_Size = value; }
-        public Vector3 center { get => m_Center; set => m_Center = value; }
 
         /// Distance along the (unit) world ray to where it enters this box, or -1 when it misses or starts inside.
         internal float Intersect(Vector3 origin, Vector3 direction)
@@ -27,7 +25,7 @@ namespace UnityEngine
             float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
-                float half = Mathf.Abs(m_Size[i] * scale[i]) / 2, c = m_Center[i] * scale[i];
+                float half = Mathf.Abs(m_Size[i] * scale[i]) / 2, c = 0f;
                 if (Mathf.Abs(d[i]) < 1e-9f)
                 {
                     if (o[i] < c - half || o[i] > c + half) return -1;

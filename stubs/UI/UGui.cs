@@ -14,7 +14,7 @@ namespace UnityEngine
         [SerializeField] bool m_BlocksRaycasts = true;
 
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public bool interactable => m_Interactable;
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
     }
 }
@@ -24,23 +24,8 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
-
-        /// Whether a pointer on it can hit it (no screen positions here): active, a raycast target,
-        /// and no enabled CanvasGroup above it (or on it) blocks raycasts.
-        public virtual bool Raycast(Vector2 sp, Camera eventCamera)
-        {
-            if (!IsActive() || !m_RaycastTarget) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled && !group.blocksRaycasts) return false;
-            }
-            return true;
-        }
     }
 
     public class Image : Graphic
@@ -67,7 +52,7 @@ namespace UnityEngine.UI
         [SerializeField] int m_FontSize = 14;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
+        public int fontSize => m_FontSize;
     }
 
     [Serializable]
@@ -75,30 +60,23 @@ namespace UnityEngine.UI
     {
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             normalColor = Color.white,
             highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f),
-            pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f),
-            disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
         };
     }
 
     public class Selectable : UIBehaviour
     {
-        [SerializeField] bool m_Interactable = true;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
 
-        /// Interactable, and no enabled CanvasGroup above it (or on it) turns interaction off.
+        /// No enabled CanvasGroup above it (or on it) turns interaction off.
         public bool IsInteractable()
         {
-            if (!m_Interactable) return false;
             for (Transform t = transform; t != null; t = t.parent)
             {
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
@@ -115,7 +93,7 @@ namespace UnityEngine.UI
 
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick => m_OnClick;
 
         /// A click reaches onClick only while the button is active and interactable.
         public virtual void OnPointerClick(PointerEventData eventData)
