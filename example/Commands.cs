@@ -106,8 +106,8 @@ public static class Commands
         EventSystem.pointerOverUI = true;
         Input.Tap();
         Button button = Handler(target, out EventTrigger trigger);
-        if (button != null) button.OnPointerClick(data);
-        else if (trigger != null) trigger.OnPointerClick(data);
+        if (button != null) Send(() => button.OnPointerClick(data));
+        else if (trigger != null) Send(() => trigger.OnPointerClick(data));
         else Console.WriteLine("? " + spec + " has no button or click trigger");
         Engine.Frame();
         EventSystem.pointerOverUI = false;
@@ -116,11 +116,18 @@ public static class Commands
     static void Gaze(string spec)
     {
         var data = new PointerEventData(EventSystem.current);
-        if (gazed != null && Handler(gazed, out EventTrigger previous) == null && previous != null) previous.OnPointerExit(data);
+        if (gazed != null && Handler(gazed, out EventTrigger previous) == null && previous != null) Send(() => previous.OnPointerExit(data));
         gazed = spec.Length > 0 && spec != "-" ? Find(spec) : null;
         if (gazed != null && Blocked(gazed)) gazed = null;
-        if (gazed != null && Handler(gazed, out EventTrigger trigger) == null && trigger != null) trigger.OnPointerEnter(data);
+        if (gazed != null && Handler(gazed, out EventTrigger trigger) == null && trigger != null) Send(() => trigger.OnPointerEnter(data));
         Engine.Frame();
+    }
+
+    /// As Unity's EventSystem does, an exception in a handler is logged and the player goes on.
+    static void Send(Action handler)
+    {
+        try { handler(); }
+        catch (Exception e) { Debug.LogException(e); }
     }
 
     /// The first enabled Button or EventTrigger from go up, as Unity's event bubbling finds it.

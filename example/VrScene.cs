@@ -39,9 +39,10 @@ public static partial class Scenes
         // What follows the gaze: the loading indicator turns with the camera, the map hotspot keeps
         // within reach of its yaw.
         var gaze = Build.Ui<Canvas>("GazeCanvas", null);
-        gaze.gameObject.AddComponent<CopyCameraRotation>();
+        gaze.gameObject.AddComponent<CopyCameraRotation>().directlyCopy = true;
         var loading = Build.At(Build.Ui<Image>("LoadingIndicator", gaze.transform), 0, 0, 3);
         var mapAnchor = Build.Obj<CopyCameraRotationAxis>("MapAnchor", null);
+        mapAnchor.sourceAxis = mapAnchor.targetAxis = CopyCameraRotationAxis.Axis.Y;
         mapAnchor.tolleranceRange = 60;
         var map = Build.At(Build.Ui<UIMapHotSpot>("MapHotspot", mapAnchor.transform, typeof(Canvas)), 0, -1.2f, 2.5f);
         Build.Fade(map.gameObject);

@@ -350,12 +350,16 @@ public class PanoramaTests
         Transform camera = VRInputManager.instance.MainCamera.transform, cursor = Find("Cursor").transform;
         Player.Run("drag 60 0");   // 60 px * 5 / 60 fps = 5° to the left
         Near(355, camera.eulerAngles.y);
-        Same(Quaternion.Euler(0, 355 + 90, 0), Find("GazeCanvas").transform.rotation);   // plus the scene's rotation
+        Same(camera.rotation, Find("GazeCanvas").transform.rotation);
         Assert.Equal(new Vector3(0, 0, 5), cursor.localPosition);                            // nothing hit
         Assert.Equal(Vector3.one * 5, cursor.localScale);
         var floor = (RectTransform)Tour.floorCanvas.transform;
         Near(100 * Mathf.Sqrt(0.75f) / Mathf.Sqrt(2), floor.rect.width);
         Assert.Equal(-25, floor.position.y);
+        Player.Run("drag 840 -120", "wait 0.1");   // 70° further and 10° down: the map keeps within 60° of the yaw
+        Near(345, Find("MapAnchor").transform.eulerAngles.y);
+        Near(0, Find("MapAnchor").transform.eulerAngles.x);
+        Player.Run("drag -840 120");
 
         Player.Run("drag 0 -1068", "tap", "wait 0.5", "click MapHotspot", "wait 0.6");   // look down at the map
         Near(89, camera.eulerAngles.x);

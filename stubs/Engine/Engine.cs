@@ -136,6 +136,7 @@ namespace UnityEngine
         public static void Frame()
         {
             InstallContext(false);
+            long started = System.Diagnostics.Stopwatch.GetTimestamp();
             Time.frames++;
             Time.now += Time.FrameStep;
             Input.NextFrame();
@@ -163,7 +164,9 @@ namespace UnityEngine
                 LoadSceneNow(pendingScene);
                 ProcessDestroys();
             }
-            Thread.Sleep(1);
+            // As in Unity, game time keeps to the wall clock: a frame that ends early sleeps out its 1/60 s.
+            TimeSpan left = TimeSpan.FromSeconds(Time.FrameStep) - System.Diagnostics.Stopwatch.GetElapsedTime(started);
+            Thread.Sleep(left > TimeSpan.Zero ? left : TimeSpan.Zero);
         }
 
         static void RunStart(MonoBehaviour mb)
