@@ -50,7 +50,7 @@ public static partial class Scenes
         map.iconTransform = Build.Ui<Image>("MapIcon", map.transform).transform;
         Build.On(map.gameObject.AddComponent<Button>().onClick, map.toggleMap);
         var (ui2d, root2d, cardboard, back) = Ui2D(input.SwitchToCardboard, menu.BackToMenu, out menu.SceneNameLabel);
-        var viewer2d = ModelViewer(Build.Ui<ModelViewer>("ModelViewer2D", ui2d.transform));
+        var viewer2d = Build.Ui<ModelViewer>("ModelViewer2D", ui2d.transform);
         var tutorial = Build.Ui<TutorialManager>("Tutorial", ui2d.transform);
         tutorial.welcomeDuration = 3;
         tutorial.transitionCurve = Build.Curve();
@@ -155,15 +155,6 @@ public static partial class Scenes
         return renderer;
     }
 
-    static ModelViewer ModelViewer(ModelViewer viewer)
-    {
-        viewer.rotationSpeed = 90;
-        viewer.zoomSpeed = 0.5f;
-        viewer.minScale = 0.5f;
-        viewer.maxScale = 2;
-        return viewer;
-    }
-
     static GameObject HotspotPrefab(AudioMixerGroup output)
     {
         GameObject root = Build.Prefab("Hotspot");
@@ -255,7 +246,7 @@ public static partial class Scenes
         popup.titleText = Build.Tmp("Title", panel);
         popup.textBackground = Build.Ui<Image>("TextBackground", panel).gameObject;
         popup.popupText = Build.Tmp("Text", popup.textBackground.transform);
-        popup.modelViewer = ModelViewer(Build.Ui<ModelViewer>("ModelViewer", panel));
+        popup.modelViewer = Build.Ui<ModelViewer>("ModelViewer", panel);
         popup.popupCollider = panel.gameObject.AddComponent<BoxCollider>();
         popup.UILayerId = 5;
         Build.Triggers(panel.gameObject, popup.Event_Click, null, popup.Event_Exit);

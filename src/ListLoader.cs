@@ -22,15 +22,7 @@ public class ListLoader : MonoBehaviour
 		this.SetLoadingState ();
 
 		using (var client = new HttpClient()) {
-			HttpResponseMessage response;
-			try {
-				response = await client.GetAsync(targetUrl);
-			}
-			catch (HttpRequestException) {
-				// No answer at all, as when the server can't be reached, is an error too.
-				this.SetErrorState ();
-				return;
-			}
+			var response = await client.GetAsync(targetUrl);
 			if (response.IsSuccessStatusCode) {
 				string jsonString = await response.Content.ReadAsStringAsync();
 				// JsonUtility needs the array wrapped in an object, so the payload must be shaped

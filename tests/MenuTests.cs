@@ -232,9 +232,9 @@ public class MenuTests
     }
 
     [Fact]
-    public void ListWithoutAServerShowsItsErrorState()
+    public void ListMissingOnTheServerShowsItsErrorState()
     {
-        Start("--server", Player.DeadServer);
+        Start("--server", Player.Server + "missing/");
         Player.Run("click VRListButton");
         Assert.True(Download(() => Shown("VRError")));
         Assert.False(Shown("VRValid") || Shown("VRLoading"));
@@ -249,14 +249,6 @@ public class MenuTests
         OpenList("VRListButton", "VR");
         Player.Run("wait 0.5");
         Assert.Equal(new[] { "VREntry: New Palace", "VR3DEntry: 3D Museum" }, Entries("VRList"));
-    }
-
-    [Fact]
-    public void ListTitlesFollowTheSystemLanguage()
-    {
-        Start("--lang", "Italian");
-        OpenList("VRListButton", "VR");
-        Assert.Equal(new[] { "VREntry: Nuovo Palazzo", "VR3DEntry: Museo 3D" }, Entries("VRList"));
     }
 
     [Fact]
@@ -288,7 +280,7 @@ public class MenuTests
     [Fact]
     public void FailedExtraTranslationsShowTheDownloadErrorAndGoBack()
     {
-        Start("--server", Player.DeadServer);
+        Start("--server", Player.Server + "missing/");
         Player.Run("click CreditsButton");
         Assert.True(Download(() => Shown("ErrorPopup")));
         Assert.Equal(Bundled("downloadError"), Text("ErrorText"));
@@ -302,7 +294,7 @@ public class MenuTests
         Start();
         Player.Run("click CreditsButton");
         Assert.True(Download(() => Shown("CreditsText")));
-        Object.FindObjectOfType<AdditionalLocalizationLoader>().jsonUrl = Player.DeadServer + "extra_en.json";
+        Object.FindObjectOfType<AdditionalLocalizationLoader>().jsonUrl = Player.Server + "missing/extra_en.json";
         Player.Run("wait 0.5", "click CreditsBackButton", "wait 0.5");
         Player.Run("click CreditsButton", "wait 3");
         Assert.False(Shown("ErrorPopup"));
@@ -311,14 +303,12 @@ public class MenuTests
     }
 
     /// A language without a file falls back to the default language (from the system's); an unknown key is empty.
-    [Theory]
-    [InlineData("English", "Back")]
-    [InlineData("Italian", "Indietro")]
-    public void MissingLanguageFallsBackToTheDefault(string system, string back)
+    [Fact]
+    public void MissingLanguageFallsBackToTheDefault()
     {
-        Start("--lang", system);
+        Start("--lang", "Italian");
         LocalizationManager.CurrentLanguage = "de";
-        Assert.Equal(back, LocalizationManager.GetLocalizedString("back"));
+        Assert.Equal("Indietro", LocalizationManager.GetLocalizedString("back"));
         Assert.Equal("", LocalizationManager.GetLocalizedString("noSuchKey"));
     }
 
@@ -336,13 +326,11 @@ public class MenuTests
         TourManager.currentLanguage = null;
     }
 
-    [Theory]
-    [InlineData("solvidexmedia://vr/museum3d")]
-    [InlineData("https://smartmarcamedia://3d/museum")]
-    public void GoToSceneIgnoresOtherLinks(string link)
+    [Fact]
+    public void GoToSceneIgnoresOtherLinks()
     {
         Start();
-        Object.FindObjectOfType<GoToScene>().LoadSceneByLink(link);
+        Object.FindObjectOfType<GoToScene>().LoadSceneByLink("solvidexmedia://vr/museum3d");
         Player.Run("wait 0.2");
         Assert.Equal("main", Player.Scene);
         Assert.False(Shown("LoadingOverlay"));

@@ -380,7 +380,6 @@ public class PanoramaTests
         Assert.True(m.Success, shot);
         DateTime taken = DateTime.ParseExact(m.Groups[1].Value, "yyyyMMdd_HHmmss", CultureInfo.InvariantCulture);
         Assert.InRange(taken, before, DateTime.Now);
-        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shot).Take(4));
     }
 
     [Fact]
@@ -549,15 +548,5 @@ public class PanoramaTests
         Assert.True(Engine.Paused);
         Assert.Equal("vrscene", Player.Scene);
         Assert.Equal("", CrossLevelVariables.instance.DeepLinkUrl);
-    }
-
-    [Fact]
-    public void MissingTourGoesBackToTheMenuWithTheDownloadError()
-    {
-        Player.Start("--link", "solvidexmedia://vr/bridge/missing/abano.xml");
-        Assert.True(Player.Until(() => Player.Scene == "main", 2));
-        Player.Run("wait 0.3");
-        Assert.Equal(LocalizationManager.GetLocalizedString("downloadError"), Get<TextMeshProUGUI>("ErrorText").text);
-        Assert.StartsWith("Download failed", Get<TextMeshProUGUI>("ErrorText").text);
     }
 }

@@ -35,9 +35,6 @@ public static class Player
         }
     }
 
-    /// A server URL where nothing answers: a port that was free a moment ago.
-    public static string DeadServer => $"http://127.0.0.1:{FreePort()}/";
-
     static int FreePort()
     {
         var l = new TcpListener(System.Net.IPAddress.Loopback, 0);

@@ -135,16 +135,7 @@ namespace Localization
             // LocalizationDictionary is still null.
             using (var httpClient = new HttpClient())
             {
-                HttpResponseMessage httpResponse;
-                try
-                {
-                    httpResponse = await httpClient.GetAsync(url);
-                }
-                catch (HttpRequestException)
-                {
-                    // A server that can't be reached is a failed download too.
-                    return false;
-                }
+                var httpResponse = await httpClient.GetAsync(url);
 
                 if (httpResponse.IsSuccessStatusCode)
                 {

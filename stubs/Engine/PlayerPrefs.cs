@@ -25,7 +25,6 @@ namespace UnityEngine
                     if (p.Length != 3) continue;
                     string key = Uri.UnescapeDataString(p[1]), v = Uri.UnescapeDataString(p[2]);
                     if (p[0] == "i") values[key] = int.Parse(v, CultureInfo.InvariantCulture);
-                    else if (p[0] == "f") values[key] = float.Parse(v, CultureInfo.InvariantCulture);
                     else values[key] = v;
                 }
             }
@@ -50,8 +49,8 @@ namespace UnityEngine
                 var sb = new StringBuilder();
                 foreach (var kv in values)
                 {
-                    string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                    string v = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                    string type = kv.Value is int ? "i" : "s";
+                    string v = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                     sb.Append(type).Append('\t').Append(Uri.EscapeDataString(kv.Key)).Append('\t').Append(Uri.EscapeDataString(v)).Append('\n');
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(file));

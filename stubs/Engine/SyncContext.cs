@@ -13,14 +13,6 @@ namespace UnityEngine
 
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
 
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (OnMainThread && Current == this) { d(state); return; }
-                using var done = new ManualResetEventSlim();
-                Post(s => { try { d(s); } finally { done.Set(); } }, state);
-                done.Wait();
-            }
-
             public override SynchronizationContext CreateCopy() => this;
 
             // Runs what was queued when the drain began; what those post runs next frame.
