@@ -81,7 +81,7 @@ public class CrossLevelVariables : MonoBehaviour {
             } else {
                 if (GoogleAnalyticsV4.instance != null)
                     GoogleAnalyticsV4.instance.LogEvent("DeepLink", "Altro", DeepLinkPath, 0);
-                DeepLinkUrl = DeepLinkPath;
+                DeepLinkUrl = string.Empty;
                 return MainMenuScene;
             }
         }

@@ -109,11 +109,13 @@ public class MenuTests
     [InlineData("ARListButton", "AR", "AREntry#1", "solvidexmedia://ar/fountain", "arscene")]
     public void Job4_ChoosingAnEntryLoadsItsScene(string button, string list, string entry, string url, string scene)
     {
-        Start();
+        Start("--link", "https://example.org/x");
         OpenList(button, list);
         Player.Run("click " + entry);
         Assert.Equal(url, CrossLevelVariables.instance.CrossLevelUrl);
         Assert.True(Player.Until(() => Player.Scene == scene, 1));
+        Player.Run("wait 0.5", "key Escape");
+        Assert.True(Player.Until(() => Player.Scene == "main", 1));
     }
 
     [Fact]
