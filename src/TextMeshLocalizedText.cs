@@ -33,6 +33,11 @@ public class TextMeshLocalizedText : MonoBehaviour
         this.updateEventAttached = true;
     }
 
+    void OnEnable()
+    {
+        this.UpdateText ();
+    }
+
     void OnDestroy()
     {
         if (this.updateEventAttached) {

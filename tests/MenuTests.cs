@@ -144,6 +144,7 @@ public class MenuTests
         Assert.False(Shown("CreditsOverlay"));
         Assert.Equal("Virtual tours app. Extra credits from the content server.", Text("CreditsText"));
         Assert.Equal("Welcome from the content server", Text("ExtraGreeting"));
+        Assert.Equal("Back to the menu", Player.Find("CreditsBackButton").GetComponentInChildren<TextMeshProUGUI>().text);
     }
 
     [Fact]
