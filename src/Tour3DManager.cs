@@ -101,7 +101,7 @@ public class Tour3DManager : MonoBehaviour
 		popup2D.ClosePopup(immediate);
 		popup3D.ClosePopup(immediate);
 		popupOpened = false;
-		setHotspotVisibility(true, immediate, false);
+		setHotspotVisibility(true, immediate);
 	}
 
 	bool _showHotspots;

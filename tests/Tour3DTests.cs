@@ -144,6 +144,7 @@ public class Tour3DTests
         Assert.False(Shown("Popup3D"));
         Assert.False(Tour3DManager.instance.isPopupOpened);
         Assert.True(Shown("Examine") && Shown("WalkTo1"));
+        Assert.Equal(1f, Player.Find("Cursor").GetComponent<CanvasGroup>().alpha);
     }
 
     [Fact]
