@@ -51,6 +51,11 @@ public class Tour3DManager : MonoBehaviour
 		goToScene(0);
 	}
 
+	void OnDestroy()
+	{
+		unloadObjects();
+	}
+
 	public void goToNextScene()
 	{
 		goToScene(currentSceneIndex + 1);

@@ -148,11 +148,13 @@ public class Tour3DTests
     }
 
     [Fact]
-    public void Tour3D_EscapeAfterADeepLinkSendsTheAppToTheBackground()
+    public void Tour3D_EscapeAfterADeepLinkSendsTheAppToTheBackgroundAndANewLinkShowsTheModel()
     {
         Player.Start("--link", "solvidexmedia://vr/museum3d");
         Player.Run("wait 0.5", "key Escape", "wait 0.5");
         Assert.True(Engine.Paused);
         Assert.Equal("vrscene3d", Player.Scene);
+        Player.Run("link solvidexmedia://vr/museum3d");
+        Assert.True(Player.Until(() => Player.Scene == "vrscene3d" && Player.Find("ModelRoot").transform.childCount > 0));
     }
 }
