@@ -51,6 +51,11 @@ public class Tour3DManager : MonoBehaviour
 		goToScene(0);
 	}
 
+	void OnDestroy()
+	{
+		unloadObjects();
+	}
+
 	public void goToNextScene()
 	{
 		goToScene(currentSceneIndex + 1);
@@ -101,7 +106,7 @@ public class Tour3DManager : MonoBehaviour
 		popup2D.ClosePopup(immediate);
 		popup3D.ClosePopup(immediate);
 		popupOpened = false;
-		setHotspotVisibility(true, immediate, false);
+		setHotspotVisibility(true, immediate);
 	}
 
 	bool _showHotspots;

@@ -144,14 +144,17 @@ public class Tour3DTests
         Assert.False(Shown("Popup3D"));
         Assert.False(Tour3DManager.instance.isPopupOpened);
         Assert.True(Shown("Examine") && Shown("WalkTo1"));
+        Assert.Equal(1f, Player.Find("Cursor").GetComponent<CanvasGroup>().alpha);
     }
 
     [Fact]
-    public void Tour3D_EscapeAfterADeepLinkSendsTheAppToTheBackground()
+    public void Tour3D_EscapeAfterADeepLinkSendsTheAppToTheBackgroundAndANewLinkShowsTheModel()
     {
         Player.Start("--link", "solvidexmedia://vr/museum3d");
         Player.Run("wait 0.5", "key Escape", "wait 0.5");
         Assert.True(Engine.Paused);
         Assert.Equal("vrscene3d", Player.Scene);
+        Player.Run("link solvidexmedia://vr/museum3d");
+        Assert.True(Player.Until(() => Player.Scene == "vrscene3d" && Player.Find("ModelRoot").transform.childCount > 0));
     }
 }
