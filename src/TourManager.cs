@@ -652,10 +652,8 @@ public partial class TourManager : MonoBehaviour
 		if (main) {
 			LeftRenderer.material.SetTextureOffset(texProperty, new Vector2(scene.rotation, 0));
 			RightRenderer.material.SetTextureOffset(texProperty, new Vector2(scene.rotation, 0));
-			// The texture scale is set to zero on both the main and fade textures; the shader is
-			// given these values as they are.
-			LeftRenderer.material.SetTextureScale(texProperty, Vector2.zero);
-			RightRenderer.material.SetTextureScale(texProperty, Vector2.zero);
+			LeftRenderer.material.SetTextureScale(texProperty, Vector2.one);
+			RightRenderer.material.SetTextureScale(texProperty, Vector2.one);
 			// Rotation is a fraction of a full turn: an offset of 0.25 turns the floor by -90
 			// degrees so the hotspots stay aligned with the panorama.
 			floorTransform.rotation = Quaternion.Euler(90f, -360 * scene.rotation, 0);
@@ -663,8 +661,8 @@ public partial class TourManager : MonoBehaviour
 		else {
 			LeftRenderer.material.SetTextureOffset(fadeTexProperty, new Vector2(scene.rotation, 0));
 			RightRenderer.material.SetTextureOffset(fadeTexProperty, new Vector2(scene.rotation, 0));
-			LeftRenderer.material.SetTextureScale(fadeTexProperty, Vector2.zero);
-			RightRenderer.material.SetTextureScale(fadeTexProperty, Vector2.zero);
+			LeftRenderer.material.SetTextureScale(fadeTexProperty, Vector2.one);
+			RightRenderer.material.SetTextureScale(fadeTexProperty, Vector2.one);
 		}
 
 	}

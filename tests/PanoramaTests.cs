@@ -133,6 +133,8 @@ public class PanoramaTests
         Assert.Equal("Tour/EquirectangularFade", left.shader.name);
         Assert.Equal("scene1", left.GetTexture("_FadeTex").name);
         Assert.Equal("scene0", left.GetTexture("_MainTex").name);
+        Assert.InRange(left.GetFloat("_Fade"), 0.1f, 0.9f);
+        Assert.Equal(left.GetFloat("_Fade"), Tour.RightRenderer.material.GetFloat("_Fade"));
         Settle();
         Assert.Equal("Salone", Tour.currentScene.name);
         Assert.Equal("Tour/Equirectangular", left.shader.name);
@@ -423,6 +425,7 @@ public class PanoramaTests
         {
             Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_MainTex"));
             Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_FadeTex"));
+            Assert.Equal((Vector2.one, Vector2.one), (r.material.GetTextureScale("_MainTex"), r.material.GetTextureScale("_FadeTex")));
         }
     }
 

@@ -113,6 +113,8 @@ namespace UnityEngine
         [SerializeField] string[] m_Keywords = new string[0];
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+        readonly Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public Material(Shader shader) { m_Shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source)
@@ -122,6 +124,8 @@ namespace UnityEngine
             m_Keywords = (string[])source.m_Keywords.Clone();
             foreach (var kv in source.textures) textures[kv.Key] = kv.Value;
             foreach (var kv in source.offsets) offsets[kv.Key] = kv.Value;
+            foreach (var kv in source.scales) scales[kv.Key] = kv.Value;
+            foreach (var kv in source.floats) floats[kv.Key] = kv.Value;
         }
 
         public Shader shader { get => m_Shader; set => m_Shader = value; }
@@ -129,10 +133,12 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) => textures[name] = value;
         public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
-        public void SetFloat(string name, float value) { }
+        public void SetFloat(string name, float value) => floats[name] = value;
+        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
         public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
-        public void SetTextureScale(string name, Vector2 value) { }
+        public void SetTextureScale(string name, Vector2 value) => scales[name] = value;
+        public Vector2 GetTextureScale(string name) => scales.TryGetValue(name, out var v) ? v : Vector2.one;
     }
 
     public class Renderer : Component
