@@ -132,7 +132,7 @@ public class SceneDefinition
             {
                 string eye = XMLUtils.ReadStringAttribute(node, "eye", string.Empty);
                 string filename = XMLUtils.ReadStringAttribute(node, "src", string.Empty);
-                this.rotation = XMLUtils.ReadFloatAttribute(node, "rot", 0f);
+                this.rotation = XMLUtils.ReadFloatAttribute(node, "rot", this.rotation);
 
                 this.setImageFileName(fromSource, resourcesBaseFolder + filename, eye, preloadImages);
             }

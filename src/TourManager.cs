@@ -572,9 +572,7 @@ public partial class TourManager : MonoBehaviour
 			loadingIndicators.ForEach(i => i.fade(true));
 			ResourcesLoader.instance.LoadTexture(def.leftImageFile, loadFrom);
 			ResourcesLoader.instance.LoadTexture(def.rightImageFile, loadFrom);
-			// Waits only while neither eye's texture has loaded. The loop ends as soon as one of
-			// them is ready, so the other may still be pending when the fade starts.
-			while (!ResourcesLoader.instance.isTextureLoaded(def.leftImageFile) && !ResourcesLoader.instance.isTextureLoaded(def.rightImageFile))
+			while (!ResourcesLoader.instance.isTextureLoaded(def.leftImageFile) || !ResourcesLoader.instance.isTextureLoaded(def.rightImageFile))
 			{
 				yield return new WaitForEndOfFrame();
 			}

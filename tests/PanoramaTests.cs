@@ -435,14 +435,20 @@ public class PanoramaTests
         string data = Player.Start("--source", "file", "--link", Link);   // asks for the permission, granted
         CopyTour(Path.Combine(data, "tours", "copy"),
             ("abano.xml", "mode=\"1\"", "mode=\"0\""),
+            ("scene0.xml", "rot=\"0.25\"/>", "eye=\"L\" rot=\"0.25\"/><image src=\"right.png\" eye=\"R\"/>"),   // stereo, as F8 saves it
             ("map.xml", "</map>", "<pin id=\"p3\" target=\"2\" x=\"450\" y=\"-30\"/></map>"));
         File.WriteAllText(Path.Combine(data, "tours", "copy", "scene2.xml"),
             "<scene><image src=\"scene2.png\"/><hotspot id=\"4\"/><popup id=\"7\"><text>Plain [[b]]text[[/b]]</text></popup></scene>");
         Directory.CreateDirectory(Path.Combine(data, "bridge", "nuovopalazzo"));
         File.WriteAllText(Path.Combine(data, "bridge", "nuovopalazzo", "override.txt"), "tours\n\ncopy/\n");   // "tours//copy/"
+        string right = Path.Combine(data, "tours", "copy", "right.png");
+        System.Diagnostics.Process.Start("mkfifo", right).WaitForExit();   // the right eye's image comes once written
         TourManager.currentLanguage = "en";
         Player.Run("link " + Link);
+        Assert.False(Player.Until(Loaded, 1));   // waiting for both eyes
+        File.WriteAllBytes(right, File.ReadAllBytes(Path.Combine(Engine.ResourcesPath, "bridge", "nuovopalazzo", "photo.png")));
         Settle();
+        Assert.Equal((0.25f, 4), (Tour.currentScene.rotation, Tour.RightRenderer.material.GetTexture("_MainTex").width));
         Assert.Equal("tours/copy", Tour.resourcesFolder);
         Assert.True(Player.Logged("Loading scene from file " + Path.Combine(data, "tours", "copy", "scene0.xml")));
         Assert.Equal(new Vector2(1, 0), Tour.tour.maps[0].pins[3].position);   // x 450/300, y -30/200: clamped
