@@ -86,7 +86,7 @@ public class RepositionWithController : MonoBehaviour {
 			// into the tour file.
 			string outputXML = string.Empty;
 			outputXML += LogVector3 ("pivotRotation", newPivotEulerAngles);
-			outputXML += LogVector3 ("pivotPosition", newPivotPosition);
+			outputXML += LogVector3 ("pivotPosition", pivotTransform.localPosition);
 			outputXML += LogVector3 ("objectRotation", newObjectEulerAngles);
 			outputXML += LogVector3 ("objectPosition", newObjectPosition);
 			outputXML += LogVector3 ("objectScale", newObjectScale);

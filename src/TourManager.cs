@@ -379,8 +379,8 @@ public partial class TourManager : MonoBehaviour
 	void editHotspot(int index)
 	{
 		// Wraps any integer into 0..Count-1, also for negatives: with 5 hotspots, -1 becomes 4 and
-		// 5 becomes 0. Count must not be zero, or the modulo throws.
-		index = (index % hotspotObjects.Count + hotspotObjects.Count) % hotspotObjects.Count;
+		// 5 becomes 0. With no hotspots the index is -1 and nothing is selected.
+		index = hotspotObjects.Count > 0 ? (index % hotspotObjects.Count + hotspotObjects.Count) % hotspotObjects.Count : -1;
 		_editHotspotIndex = index;
 		for (var i = 0; i < hotspotObjects.Count; i++)
 		{
@@ -388,7 +388,7 @@ public partial class TourManager : MonoBehaviour
 		}
 
 		if (EditUIManager.instance != null) {
-			EditUIManager.instance.currentHotspot = hotspotObjects[_editHotspotIndex].getDefinition();
+			EditUIManager.instance.currentHotspot = index >= 0 ? hotspotObjects[index].getDefinition() : null;
 		}
 	}
 

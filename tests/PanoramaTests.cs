@@ -310,9 +310,10 @@ public class PanoramaTests
         Player.Run("axis DPad X 1", "axis DPad X 0", "key Keypad4", "wait 0.1");
         Assert.Equal("10", label.text);
         Assert.Equal("photo", Get<UIHotSpotObject>("Hotspot#1").objectIcon.sprite.name);
+        Player.Run("button Fire3");
+        Assert.True(Player.Logged("<pivotPosition x=\"0.00\" y=\"0.00\" z=\"0.00\" />"));   // local, as in the file
 
         string saved = Export();
-        Player.Run("key F10");
         try
         {
             Assert.Equal("scene0.xml", Path.GetFileName(saved));
@@ -324,6 +325,9 @@ public class PanoramaTests
             Assert.Equal("4", hotspots[1].Attributes["type"].Value);
         }
         finally { File.Delete(saved); }
+        Player.Run("button Back", "button Back", "button Back", "key F2");   // no hotspot left, then another scene
+        Settle();
+        Player.Run("key F10");
         Assert.Equal(TourManager.UserMode.tour, Tour.userMode);
         Assert.False(Tour.editCanvas.activeSelf);
     }
