@@ -88,7 +88,7 @@ public partial class TourManager : MonoBehaviour
                 case SystemLanguage.Italian:
                     return "it";
                 default:
-                    return "it";
+                    return "en";
             }
         }
     }

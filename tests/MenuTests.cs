@@ -322,13 +322,14 @@ public class MenuTests
         Assert.Equal("", LocalizationManager.GetLocalizedString("noSuchKey"));
     }
 
-    /// Tour texts follow TourManager.currentLanguage, falling back to the tour's default language.
+    /// Tour texts follow TourManager.currentLanguage, falling back to the phone's language.
     [Theory]
     [InlineData("en", "Entrance")]
     [InlineData("it", "Ingresso")]
-    [InlineData("de", "Ingresso")]
+    [InlineData("de", "Entrance")]
     public void TourTextsFollowTheTourLanguage(string language, string expected)
     {
+        Engine.SystemLanguage = SystemLanguage.English;
         var xml = new XmlDocument();
         xml.LoadXml("<title><localization language=\"it\">Ingresso</localization><localization language=\"en\">Entrance</localization></title>");
         TourManager.currentLanguage = language;

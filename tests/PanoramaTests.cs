@@ -27,7 +27,7 @@ public class PanoramaTests
     /// Starts the player (by default on the bundled tour's deep link) and waits for the first scene.
     static string Open(params string[] args)
     {
-        TourManager.currentLanguage = "en";
+        TourManager.currentLanguage = null;   // from the phone's language, English
         string data = Player.Start(args.Length > 0 ? args : new[] { "--link", Link });
         Assert.True(Player.Until(Loaded, 60), "the tour did not load");
         return data;
