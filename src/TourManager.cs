@@ -88,7 +88,7 @@ public partial class TourManager : MonoBehaviour
                 case SystemLanguage.Italian:
                     return "it";
                 default:
-                    return "it";
+                    return "en";
             }
         }
     }
@@ -379,8 +379,8 @@ public partial class TourManager : MonoBehaviour
 	void editHotspot(int index)
 	{
 		// Wraps any integer into 0..Count-1, also for negatives: with 5 hotspots, -1 becomes 4 and
-		// 5 becomes 0. Count must not be zero, or the modulo throws.
-		index = (index % hotspotObjects.Count + hotspotObjects.Count) % hotspotObjects.Count;
+		// 5 becomes 0. With no hotspots the index is -1 and nothing is selected.
+		index = hotspotObjects.Count > 0 ? (index % hotspotObjects.Count + hotspotObjects.Count) % hotspotObjects.Count : -1;
 		_editHotspotIndex = index;
 		for (var i = 0; i < hotspotObjects.Count; i++)
 		{
@@ -388,7 +388,7 @@ public partial class TourManager : MonoBehaviour
 		}
 
 		if (EditUIManager.instance != null) {
-			EditUIManager.instance.currentHotspot = hotspotObjects[_editHotspotIndex].getDefinition();
+			EditUIManager.instance.currentHotspot = index >= 0 ? hotspotObjects[index].getDefinition() : null;
 		}
 	}
 
@@ -572,9 +572,7 @@ public partial class TourManager : MonoBehaviour
 			loadingIndicators.ForEach(i => i.fade(true));
 			ResourcesLoader.instance.LoadTexture(def.leftImageFile, loadFrom);
 			ResourcesLoader.instance.LoadTexture(def.rightImageFile, loadFrom);
-			// Waits only while neither eye's texture has loaded. The loop ends as soon as one of
-			// them is ready, so the other may still be pending when the fade starts.
-			while (!ResourcesLoader.instance.isTextureLoaded(def.leftImageFile) && !ResourcesLoader.instance.isTextureLoaded(def.rightImageFile))
+			while (!ResourcesLoader.instance.isTextureLoaded(def.leftImageFile) || !ResourcesLoader.instance.isTextureLoaded(def.rightImageFile))
 			{
 				yield return new WaitForEndOfFrame();
 			}
@@ -652,10 +650,8 @@ public partial class TourManager : MonoBehaviour
 		if (main) {
 			LeftRenderer.material.SetTextureOffset(texProperty, new Vector2(scene.rotation, 0));
 			RightRenderer.material.SetTextureOffset(texProperty, new Vector2(scene.rotation, 0));
-			// The texture scale is set to zero on both the main and fade textures; the shader is
-			// given these values as they are.
-			LeftRenderer.material.SetTextureScale(texProperty, Vector2.zero);
-			RightRenderer.material.SetTextureScale(texProperty, Vector2.zero);
+			LeftRenderer.material.SetTextureScale(texProperty, Vector2.one);
+			RightRenderer.material.SetTextureScale(texProperty, Vector2.one);
 			// Rotation is a fraction of a full turn: an offset of 0.25 turns the floor by -90
 			// degrees so the hotspots stay aligned with the panorama.
 			floorTransform.rotation = Quaternion.Euler(90f, -360 * scene.rotation, 0);
@@ -663,8 +659,8 @@ public partial class TourManager : MonoBehaviour
 		else {
 			LeftRenderer.material.SetTextureOffset(fadeTexProperty, new Vector2(scene.rotation, 0));
 			RightRenderer.material.SetTextureOffset(fadeTexProperty, new Vector2(scene.rotation, 0));
-			LeftRenderer.material.SetTextureScale(fadeTexProperty, Vector2.zero);
-			RightRenderer.material.SetTextureScale(fadeTexProperty, Vector2.zero);
+			LeftRenderer.material.SetTextureScale(fadeTexProperty, Vector2.one);
+			RightRenderer.material.SetTextureScale(fadeTexProperty, Vector2.one);
 		}
 
 	}

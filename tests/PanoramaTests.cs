@@ -27,7 +27,7 @@ public class PanoramaTests
     /// Starts the player (by default on the bundled tour's deep link) and waits for the first scene.
     static string Open(params string[] args)
     {
-        TourManager.currentLanguage = "en";
+        TourManager.currentLanguage = null;   // from the phone's language, English
         string data = Player.Start(args.Length > 0 ? args : new[] { "--link", Link });
         Assert.True(Player.Until(Loaded, 60), "the tour did not load");
         return data;
@@ -133,6 +133,8 @@ public class PanoramaTests
         Assert.Equal("Tour/EquirectangularFade", left.shader.name);
         Assert.Equal("scene1", left.GetTexture("_FadeTex").name);
         Assert.Equal("scene0", left.GetTexture("_MainTex").name);
+        Assert.InRange(left.GetFloat("_Fade"), 0.1f, 0.9f);
+        Assert.Equal(left.GetFloat("_Fade"), Tour.RightRenderer.material.GetFloat("_Fade"));
         Settle();
         Assert.Equal("Salone", Tour.currentScene.name);
         Assert.Equal("Tour/Equirectangular", left.shader.name);
@@ -308,9 +310,10 @@ public class PanoramaTests
         Player.Run("axis DPad X 1", "axis DPad X 0", "key Keypad4", "wait 0.1");
         Assert.Equal("10", label.text);
         Assert.Equal("photo", Get<UIHotSpotObject>("Hotspot#1").objectIcon.sprite.name);
+        Player.Run("button Fire3");
+        Assert.True(Player.Logged("<pivotPosition x=\"0.00\" y=\"0.00\" z=\"0.00\" />"));   // local, as in the file
 
         string saved = Export();
-        Player.Run("key F10");
         try
         {
             Assert.Equal("scene0.xml", Path.GetFileName(saved));
@@ -322,6 +325,9 @@ public class PanoramaTests
             Assert.Equal("4", hotspots[1].Attributes["type"].Value);
         }
         finally { File.Delete(saved); }
+        Player.Run("button Back", "button Back", "button Back", "key F2");   // no hotspot left, then another scene
+        Settle();
+        Player.Run("key F10");
         Assert.Equal(TourManager.UserMode.tour, Tour.userMode);
         Assert.False(Tour.editCanvas.activeSelf);
     }
@@ -422,6 +428,7 @@ public class PanoramaTests
         {
             Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_MainTex"));
             Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_FadeTex"));
+            Assert.Equal((Vector2.one, Vector2.one), (r.material.GetTextureScale("_MainTex"), r.material.GetTextureScale("_FadeTex")));
         }
     }
 
@@ -431,14 +438,20 @@ public class PanoramaTests
         string data = Player.Start("--source", "file", "--link", Link);   // asks for the permission, granted
         CopyTour(Path.Combine(data, "tours", "copy"),
             ("abano.xml", "mode=\"1\"", "mode=\"0\""),
+            ("scene0.xml", "rot=\"0.25\"/>", "eye=\"L\" rot=\"0.25\"/><image src=\"right.png\" eye=\"R\"/>"),   // stereo, as F8 saves it
             ("map.xml", "</map>", "<pin id=\"p3\" target=\"2\" x=\"450\" y=\"-30\"/></map>"));
         File.WriteAllText(Path.Combine(data, "tours", "copy", "scene2.xml"),
             "<scene><image src=\"scene2.png\"/><hotspot id=\"4\"/><popup id=\"7\"><text>Plain [[b]]text[[/b]]</text></popup></scene>");
         Directory.CreateDirectory(Path.Combine(data, "bridge", "nuovopalazzo"));
         File.WriteAllText(Path.Combine(data, "bridge", "nuovopalazzo", "override.txt"), "tours\n\ncopy/\n");   // "tours//copy/"
+        string right = Path.Combine(data, "tours", "copy", "right.png");
+        System.Diagnostics.Process.Start("mkfifo", right).WaitForExit();   // the right eye's image comes once written
         TourManager.currentLanguage = "en";
         Player.Run("link " + Link);
+        Assert.False(Player.Until(Loaded, 1));   // waiting for both eyes
+        File.WriteAllBytes(right, File.ReadAllBytes(Path.Combine(Engine.ResourcesPath, "bridge", "nuovopalazzo", "photo.png")));
         Settle();
+        Assert.Equal((0.25f, 4), (Tour.currentScene.rotation, Tour.RightRenderer.material.GetTexture("_MainTex").width));
         Assert.Equal("tours/copy", Tour.resourcesFolder);
         Assert.True(Player.Logged("Loading scene from file " + Path.Combine(data, "tours", "copy", "scene0.xml")));
         Assert.Equal(new Vector2(1, 0), Tour.tour.maps[0].pins[3].position);   // x 450/300, y -30/200: clamped
