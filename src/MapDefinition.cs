@@ -114,7 +114,7 @@ public class MapDefinition  {
 
 			fullImagePath = resourcesBaseFolder + image;
 
-			ResourcesLoader.instance.LoadTexture(fullImagePath, fromSource);
+			ResourcesLoader.instance.LoadTexture(fullImagePath, fromSource, true);
 
 			XmlNodeList pinsNodeList = pRootNode.SelectNodes("pin");
 			foreach(XmlNode pinNode in pinsNodeList) {

@@ -76,9 +76,9 @@ public class UIPopupMap : UIPopupBase
 
 		imageName = currentMapDefinition.fullImagePath;
 
-		// The texture is assigned only if it is already loaded after this call. Otherwise the
-		// image keeps its previous texture.
-		ResourcesLoader.instance.LoadTexture(imageName, TourManager.instance.loadFrom);
+		// The map's texture is kept when scenes change (never unloaded), so it is assigned here
+		// once the tour has loaded it.
+		ResourcesLoader.instance.LoadTexture(imageName, TourManager.instance.loadFrom, true);
 		if (ResourcesLoader.instance.isTextureLoaded(imageName))
 		{
 			loadedImage = ResourcesLoader.instance.getLoadedTexture(imageName);
@@ -279,7 +279,11 @@ public class UIPopupMap : UIPopupBase
 		wholePanel.alpha = Mathf.Lerp(alphaStart, alphaEnd, t);
 
 		if (scale)
+		{
 			objectTransform.localScale = Vector3.Lerp(scaleStart, scaleEnd, t);
+			if (UIMapHotSpot.instance != null)
+				objectTransform.position = Vector3.Lerp(UIMapHotSpot.instance.position, targetPos, t);
+		}
 
 		fading = false;
 	}

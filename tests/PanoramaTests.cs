@@ -219,6 +219,7 @@ public class PanoramaTests
         Player.Run("tap", "wait 0.5", "click MapHotspot", "wait 0.6");
         var map = Get<UIPopupMap>("MapPopup");
         Assert.True(UIPopupMap.shown);
+        Near(-25, map.objectTransform.position.y, 1e-4f);     // flown in from the hotspot all the way
         Assert.Equal("Piano terra", map.titleText.text);
         Assert.Equal("map", map.popupImage.texture.name);
         Rect image = ((RectTransform)map.popupImage.transform).rect;
@@ -243,6 +244,8 @@ public class PanoramaTests
         Assert.Equal("Cortile", Tour.currentScene.name);
         Player.Run("wait 0.5");
         Assert.False(UIPopupMap.shown);
+        Player.Run("tap", "wait 0.5", "click MapHotspot", "wait 0.6");   // the scene's textures went, the map's stays
+        Assert.Equal("map", Get<UIPopupMap>("MapPopup").popupImage.texture.name);
     }
 
     [Fact]
