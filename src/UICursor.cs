@@ -68,9 +68,7 @@ public class UICursor : MonoBehaviour
 		}
 		else
 		{
-			// The coroutine runs on this object while myFade.StopAllCoroutines runs on the Fade,
-			// so a later call here does not stop a fade started earlier.
-			StartCoroutine(myFade.fadeIn());
+			myFade.StartCoroutine(myFade.fadeIn());
 		}
 	}
 
@@ -83,7 +81,7 @@ public class UICursor : MonoBehaviour
 		}
 		else
 		{
-			StartCoroutine(myFade.fadeIn(true));
+			myFade.StartCoroutine(myFade.fadeIn(true));
 		}
 	}
 }

@@ -252,10 +252,11 @@ public class PanoramaTests
     public void Job12_TapsToggleHotspotsAndCardboardGazesAndTapsCloseAPopup()
     {
         Open();
-        Player.Run("tap");
+        Player.Run("tap", "wait 0.1");
         Assert.True(Tour.showHotspots);
-        Player.Run("tap");
+        Player.Run("tap", "wait 0.5");
         Assert.False(Tour.showHotspots);
+        Assert.Equal(0, Get<CanvasGroup>("Cursor").alpha);   // the second fade stopped the first
 
         Player.Run("click CardboardButton", "wait 0.2");
         var input = VRInputManager.instance;
