@@ -79,7 +79,7 @@ public class ResourcesLoader : MonoBehaviour
                 LoadAudioClipFromResources(filename, OnLoaded);
                 break;
             case TourManager.SourceType.file:
-                LoadAudioClipFromFile(filename);
+                LoadAudioClipFromFile(filename, OnLoaded);
                 break;
             case TourManager.SourceType.web:
                 LoadAudioClipFromWeb(filename, OnLoaded);
@@ -134,7 +134,7 @@ public class ResourcesLoader : MonoBehaviour
         }
     }
 
-    private void LoadAudioClipFromFile(string filename)
+    private void LoadAudioClipFromFile(string filename, Action<AudioClip> OnLoaded = null)
     {
         if (!loadedAudioClips.ContainsKey(filename)
             && !alreadyLoading.Contains(filename))
@@ -142,7 +142,7 @@ public class ResourcesLoader : MonoBehaviour
             alreadyLoading.Add(filename);
             if (File.Exists(filename))
             {
-                StartCoroutine(doLoadAudioClipFromFile(filename));
+                StartCoroutine(doLoadAudioClipFromFile(filename, OnLoaded));
             }
             else
             {
@@ -220,7 +220,7 @@ public class ResourcesLoader : MonoBehaviour
         alreadyLoading.Remove(filename);
     }
 
-    IEnumerator doLoadAudioClipFromFile(string filename, bool stream = false)
+    IEnumerator doLoadAudioClipFromFile(string filename, Action<AudioClip> OnLoaded, bool stream = false)
     {
         AudioClip clip = null;
         WWW www = new WWW("file:///" + filename);
@@ -232,6 +232,10 @@ public class ResourcesLoader : MonoBehaviour
             Debug.LogWarning(string.Format("Cannot load audioclip {0} from disk", filename));
         }
         alreadyLoading.Remove(filename);
+        if (OnLoaded != null)
+        {
+            OnLoaded(clip);
+        }
     }
 
 

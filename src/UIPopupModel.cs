@@ -88,14 +88,11 @@ public class UIPopupModel : UIPopupBase
 
 		titleText.text = currentPopupDefinition.GetLocalizedTitle();
 		popupText.text = currentPopupDefinition.GetLocalizedText();
-		if (string.IsNullOrEmpty(popupText.text))
-		{
-			// The background is destroyed, not hidden. Later entries with text won't get it back.
-			Destroy(textBackground);
-		}
+		textBackground.SetActive(!string.IsNullOrEmpty(popupText.text));
 
 		modelName = currentPopupDefinition.modelName;
 
+		modelViewer.DestroyCurrentModel();
 		ResourcesLoader.instance.LoadModel(modelName);
 		if (ResourcesLoader.instance.isModelLoaded(modelName))
 		{

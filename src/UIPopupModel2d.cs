@@ -109,9 +109,9 @@ public class UIPopupModel2d : UIPopupBase
 		if (titleText) titleText.text = currentPopupDefinition.GetLocalizedTitle();
 		if (popupText) popupText.text = currentPopupDefinition.GetLocalizedText();
 		// popupText is read here even if it was unassigned above.
-		if (textBackground && string.IsNullOrEmpty(popupText.text))
+		if (textBackground)
 		{
-			Destroy(textBackground);
+			textBackground.SetActive(!string.IsNullOrEmpty(popupText.text));
 		}
 
 		modelName = currentPopupDefinition.modelName;

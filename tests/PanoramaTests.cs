@@ -467,6 +467,30 @@ public class PanoramaTests
     }
 
     [Fact]
+    public void FileTourListensOnTheFirstClickAndModelPagesKeepOneModelAndTheirText()
+    {
+        string data = Player.Start("--source", "file", "--link", Link);
+        CopyTour(Path.Combine(data, "bridge", "nuovopalazzo"),
+            ("scene2.xml", "<popup id=\"30\"", "<popup id=\"30\"><model src=\"model.prefab\"/></popup>\n  <popup id=\"30\""));
+        TourManager.currentLanguage = "en";
+        Player.Run("link " + Link);
+        Settle();
+        Player.Run("tap", "wait 0.5", "click Hotspot#2");   // the first click plays
+        Assert.True(Player.Until(() => Get<UIHotSpotObject>("Hotspot#2").audioPlayer.isPlaying, 2));
+
+        Player.Run("click Hotspot#2", "key F1");
+        Settle();
+        Player.Run("click CardboardButton", "wait 0.2", "gaze Hotspot#1");   // a model popup: no text, then text
+        Assert.True(Player.Until(() => PopupOpen, 3));
+        var popup = Get<UIPopupModel>("ModelPopup");
+        Assert.False(popup.textBackground.activeSelf);
+        Player.Run("wait 0.5", "click NextArrow", "wait 0.5");
+        Assert.Equal("The courtyard statue.", popup.popupText.text);
+        Assert.True(popup.textBackground.activeSelf);
+        Assert.Equal(1, popup.modelViewer.transform.childCount);
+    }
+
+    [Fact]
     public void FileSourceWithoutStoragePermissionAsksForIt()
     {
         Player.Start("--source", "file", "--permission", "denied", "--link", Link);
