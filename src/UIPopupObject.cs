@@ -106,6 +106,7 @@ public class UIPopupObject : UIPopupBase {
         popupText.text = currentPopupDefinition.GetLocalizedText();
 
         imageName = currentPopupDefinition.imageName;
+        loadedImage = null;
         // An empty image name hides the image. The layout then leaves out the image column or row.
         popupImage.enabled = !string.IsNullOrEmpty(imageName);
         if(popupImage.enabled){

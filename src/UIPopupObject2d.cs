@@ -88,6 +88,7 @@ public class UIPopupObject2d : UIPopupBase {
         }
 
         imageName = currentPopupDefinition.imageName;
+        loadedImage = null;
         if(popupImage){
             popupImage.enabled = !string.IsNullOrEmpty(imageName);
             // The image and text roots are mutually exclusive, chosen by whether an image name is

@@ -491,6 +491,22 @@ public class PanoramaTests
     }
 
     [Fact]
+    public void APageShowsItsOwnPictureOnceItArrives()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "vrtour-tests", Guid.NewGuid().ToString("N")), dir = Path.Combine(root, "vrtours", "bridge", "nuovopalazzo");
+        CopyTour(dir, ("scene0.xml", "<text><localization language=\"it\">Pagina uno", "<image src=\"photo.png\"/><text><localization language=\"it\">Pagina uno"),
+            ("scene0.xml", "<text><localization language=\"it\">Pagina due", "<image src=\"late.png\"/><text><localization language=\"it\">Pagina due"));
+        File.Copy(Path.Combine(dir, "abano.xml"), Path.Combine(dir, "tour"));
+        Open("--server", Player.Serve(root), "--source", "web", "--link", Link);
+        Player.Run("tap", "wait 0.5", "click Hotspot#1", "wait 0.5");
+        RawImage image = Get<UIPopupObject2d>("Popup2D").popupImage;
+        Assert.Equal(4, image.texture.width);                                          // photo.png, 4 x 3
+        File.Copy(Path.Combine(dir, "scene0.png"), Path.Combine(dir, "late.png"));   // not there when the scene asked for it
+        Player.Run("click NextArrow");
+        Assert.True(Player.Until(() => image.texture.width == 8, 2));                 // late.png, 8 x 4
+    }
+
+    [Fact]
     public void FileSourceWithoutStoragePermissionAsksForIt()
     {
         Player.Start("--source", "file", "--permission", "denied", "--link", Link);

@@ -12,7 +12,6 @@ using Xunit;
 
 public static class Player
 {
-    static Process server;
     static string serverUrl;
 
     /// The content server (python3 http.server on stubs/content), started once for the whole run.
@@ -23,16 +22,22 @@ public static class Player
             if (serverUrl != null) return serverUrl;
             string dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "stubs", "content"))) dir = Path.GetDirectoryName(dir);
-            int port = FreePort();
-            server = Process.Start(new ProcessStartInfo("python3",
-                $"-m http.server {port} --bind 127.0.0.1 --directory \"{Path.Combine(dir, "stubs", "content")}\"")
-                { RedirectStandardError = true, RedirectStandardOutput = true });
-            server.ErrorDataReceived += (s, e) => { };
-            server.BeginErrorReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch { } };
-            for (int i = 0; i < 100 && !Listening(port); i++) System.Threading.Thread.Sleep(50);
-            return serverUrl = $"http://127.0.0.1:{port}/";
+            return serverUrl = Serve(Path.Combine(dir, "stubs", "content"));
         }
+    }
+
+    /// The same server on another folder, for the rest of the run.
+    public static string Serve(string dir)
+    {
+        int port = FreePort();
+        var server = Process.Start(new ProcessStartInfo("python3",
+            $"-m http.server {port} --bind 127.0.0.1 --directory \"{dir}\"")
+            { RedirectStandardError = true, RedirectStandardOutput = true });
+        server.ErrorDataReceived += (s, e) => { };
+        server.BeginErrorReadLine();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch { } };
+        for (int i = 0; i < 100 && !Listening(port); i++) System.Threading.Thread.Sleep(50);
+        return $"http://127.0.0.1:{port}/";
     }
 
     /// A server URL where nothing answers: a port that was free a moment ago.
