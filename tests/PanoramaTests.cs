@@ -221,6 +221,7 @@ public class PanoramaTests
         Player.Run("tap", "wait 0.5", "click MapHotspot", "wait 0.6");
         var map = Get<UIPopupMap>("MapPopup");
         Assert.True(UIPopupMap.shown);
+        Near(-25, map.objectTransform.position.y, 1e-4f);     // flown in from the hotspot all the way
         Assert.Equal("Piano terra", map.titleText.text);
         Assert.Equal("map", map.popupImage.texture.name);
         Rect image = ((RectTransform)map.popupImage.transform).rect;
@@ -245,16 +246,19 @@ public class PanoramaTests
         Assert.Equal("Cortile", Tour.currentScene.name);
         Player.Run("wait 0.5");
         Assert.False(UIPopupMap.shown);
+        Player.Run("tap", "wait 0.5", "click MapHotspot", "wait 0.6");   // the scene's textures went, the map's stays
+        Assert.Equal("map", Get<UIPopupMap>("MapPopup").popupImage.texture.name);
     }
 
     [Fact]
     public void Job12_TapsToggleHotspotsAndCardboardGazesAndTapsCloseAPopup()
     {
         Open();
-        Player.Run("tap");
+        Player.Run("tap", "wait 0.1");
         Assert.True(Tour.showHotspots);
-        Player.Run("tap");
+        Player.Run("tap", "wait 0.5");
         Assert.False(Tour.showHotspots);
+        Assert.Equal(0, Get<CanvasGroup>("Cursor").alpha);   // the second fade stopped the first
 
         Player.Run("click CardboardButton", "wait 0.2");
         var input = VRInputManager.instance;
@@ -472,6 +476,49 @@ public class PanoramaTests
         Assert.Equal("Plain <b>text</b>", p.text.GetValue());
         Assert.Null(p.title);
         Assert.Null(p.imageName);
+    }
+
+    [Fact]
+    public void FileTourListensOnTheFirstClick()
+    {
+        string data = Player.Start("--source", "file", "--link", Link);
+        CopyTour(Path.Combine(data, "bridge", "nuovopalazzo"));
+        Player.Run("link " + Link);
+        Settle();
+        Player.Run("tap", "wait 0.5", "click Hotspot#2");
+        Assert.True(Player.Until(() => Get<UIHotSpotObject>("Hotspot#2").audioPlayer.isPlaying, 10));
+    }
+
+    [Fact]
+    public void ModelPagesKeepOneModelAndTheirText()
+    {
+        Open();
+        Player.Run("key F1");
+        Settle();
+        Player.Run("click CardboardButton", "wait 0.2", "gaze Hotspot#1");   // the first page has no text
+        Assert.True(Player.Until(() => PopupOpen, 3));
+        var popup = Get<UIPopupModel>("ModelPopup");
+        Assert.False(popup.textBackground.activeSelf);
+        Player.Run("wait 0.5", "click NextArrow", "wait 0.5");
+        Assert.Equal("The courtyard statue.", popup.popupText.text);
+        Assert.True(popup.textBackground.activeSelf);
+        Assert.Equal(1, popup.modelViewer.transform.childCount);
+    }
+
+    [Fact]
+    public void APageShowsItsOwnPictureOnceItArrives()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "vrtour-tests", Guid.NewGuid().ToString("N")), dir = Path.Combine(root, "vrtours", "bridge", "nuovopalazzo");
+        CopyTour(dir, ("scene0.xml", "<text><localization language=\"it\">Pagina uno", "<image src=\"photo.png\"/><text><localization language=\"it\">Pagina uno"),
+            ("scene0.xml", "<text><localization language=\"it\">Pagina due", "<image src=\"late.png\"/><text><localization language=\"it\">Pagina due"));
+        File.Copy(Path.Combine(dir, "abano.xml"), Path.Combine(dir, "tour"));
+        Open("--server", Player.Serve(root), "--source", "web", "--link", Link);
+        Player.Run("tap", "wait 0.5", "click Hotspot#1");
+        RawImage image = Get<UIPopupObject2d>("Popup2D").popupImage;
+        Assert.True(Player.Until(() => image.texture != null && image.texture.width == 4));   // photo.png, 4 x 3
+        File.Copy(Path.Combine(dir, "scene0.png"), Path.Combine(dir, "late.png"));   // not there when the scene asked for it
+        Player.Run("wait 0.5", "click NextArrow");
+        Assert.True(Player.Until(() => image.texture.width == 8));                    // late.png, 8 x 4
     }
 
     [Fact]

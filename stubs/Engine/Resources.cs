@@ -27,7 +27,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (string.IsNullOrEmpty(path)) return null;
+            if (string.IsNullOrEmpty(path) || Path.IsPathRooted(path)) return null;   // only paths inside Resources
             string dir = Path.Combine(Engine.ResourcesPath ?? "", Path.GetDirectoryName(path) ?? "");
             string stem = Path.GetFileName(path);
             if (!Directory.Exists(dir)) return null;
