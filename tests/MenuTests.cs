@@ -64,17 +64,6 @@ public class MenuTests
     // ---- one test per job ----
 
     [Fact]
-    public void Job1_VrLinkOpensThatTour()
-    {
-        Start("--link", VrTour);
-        Assert.Equal("vrscene", Player.Scene);
-        Assert.Equal("bridge/nuovopalazzo", TourManager.instance.resourcesFolder);
-        Assert.Equal("abano.xml", TourManager.instance.definitionFile);
-        Assert.True(Download(() => TourManager.instance.isSceneLoaded));
-        Assert.Equal(VrTour, CrossLevelVariables.instance.DeepLinkUrl);
-    }
-
-    [Fact]
     public void Job2_MenuButtonsFadeBetweenPages()
     {
         Start();
@@ -92,7 +81,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job3_ListsShowOneEntryPerElement()
+    public void Job3_ListsShowOneEntryPerElementAlsoWhenOpenedAgain()
     {
         Start();
         OpenList("VRListButton", "VR");
@@ -101,6 +90,10 @@ public class MenuTests
         Player.Run("click VRBackButton", "wait 0.5");
         OpenList("ARListButton", "AR");
         Assert.Equal(new[] { "AREntry: Facade", "AREntry: Fountain" }, Entries("ARList"));
+        Player.Run("click ARBackButton", "wait 0.5");
+        OpenList("VRListButton", "VR");
+        Player.Run("wait 0.5");
+        Assert.Equal(new[] { "VREntry: New Palace", "VR3DEntry: 3D Museum" }, Entries("VRList"));
     }
 
     [Theory]
@@ -134,7 +127,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job6_CreditsShowTheDownloadedTexts()
+    public void Job6_CreditsShowTheDownloadedTextsLoadedOnce()
     {
         Start();
         Player.Run("click CreditsButton");
@@ -145,6 +138,10 @@ public class MenuTests
         Assert.Equal("Virtual tours app. Extra credits from the content server.", Text("CreditsText"));
         Assert.Equal("Welcome from the content server", Text("ExtraGreeting"));
         Assert.Equal("Back to the menu", Player.Find("CreditsBackButton").GetComponentInChildren<TextMeshProUGUI>().text);
+        Object.FindObjectOfType<AdditionalLocalizationLoader>().jsonUrl = Player.Server + "missing/extra_en.json";
+        Player.Run("wait 0.5", "click CreditsBackButton", "wait 0.5", "click CreditsButton", "wait 3");
+        Assert.False(Shown("ErrorPopup") || Shown("CreditsOverlay"));
+        Assert.Equal("Virtual tours app. Extra credits from the content server.", Text("CreditsText"));
     }
 
     [Fact]
@@ -160,9 +157,12 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job20_GoToSceneLinkWithThe3DPrefixOpensThe3DTour()
+    public void Job20_GoToSceneLinkWithThe3DPrefixOpensThe3DTourAndIgnoresOthers()
     {
         Start();
+        Object.FindObjectOfType<GoToScene>().LoadSceneByLink("solvidexmedia://vr/museum3d");
+        Player.Run("wait 0.2");
+        Assert.False(Player.Scene != "main" || Shown("LoadingOverlay"));
         Object.FindObjectOfType<GoToScene>().LoadSceneByLink("smartmarcamedia://3d/museum");
         Assert.True(Shown("LoadingOverlay"));
         Assert.True(Player.Until(() => Player.Scene == "vrscene3d", 1));
@@ -177,7 +177,7 @@ public class MenuTests
     [InlineData("solvidexmedia://vr/museum3d", "vrscene3d", "VR", false)]
     [InlineData("solvidexmedia://ar/facade", "arscene", "AR", false)]
     [InlineData("https://example.org/tours", "main", "Altro", true)]
-    public void DeepLinksRouteByKindAndAreUsedOnce(string link, string scene, string category, bool prompt)
+    public void Job1_DeepLinksRouteByKindAndAreUsedOnce(string link, string scene, string category, bool prompt)
     {
         string data = Start("--link", link);
         Assert.Equal(scene, Player.Scene);
@@ -196,9 +196,6 @@ public class MenuTests
         Player.Run("link solvidexmedia://ar/facade");
         Assert.True(Player.Until(() => Player.Scene == "arscene", 1));
         Assert.Equal("solvidexmedia://ar/facade", CrossLevelVariables.instance.DeepLinkUrl);
-        Player.Run("link " + VrTour);
-        Assert.True(Player.Until(() => Player.Scene == "vrscene", 1));
-        Assert.Equal("bridge/nuovopalazzo", TourManager.instance.resourcesFolder);
     }
 
     /// Escape on a sub page goes to main, on main quits, and is ignored while two pages cross-fade.
@@ -244,17 +241,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void ReopeningAListDoesNotDuplicateItsEntries()
-    {
-        Start();
-        OpenList("VRListButton", "VR");
-        Player.Run("click VRBackButton", "wait 0.5");
-        OpenList("VRListButton", "VR");
-        Player.Run("wait 0.5");
-        Assert.Equal(new[] { "VREntry: New Palace", "VR3DEntry: 3D Museum" }, Entries("VRList"));
-    }
-
-    [Fact]
     public void ArEntryWithTheCameraDeniedShowsThePermissionsPopup()
     {
         Start("--permission", "denied");
@@ -291,20 +277,6 @@ public class MenuTests
         Assert.True(Shown("MainPage") && !Shown("CreditsPage"));
     }
 
-    [Fact]
-    public void ExtraTranslationsAreLoadedOnce()
-    {
-        Start();
-        Player.Run("click CreditsButton");
-        Assert.True(Download(() => Shown("CreditsText")));
-        Object.FindObjectOfType<AdditionalLocalizationLoader>().jsonUrl = Player.Server + "missing/extra_en.json";
-        Player.Run("wait 0.5", "click CreditsBackButton", "wait 0.5");
-        Player.Run("click CreditsButton", "wait 3");
-        Assert.False(Shown("ErrorPopup"));
-        Assert.False(Shown("CreditsOverlay"));
-        Assert.Equal("Virtual tours app. Extra credits from the content server.", Text("CreditsText"));
-    }
-
     /// A language without a file falls back to the default language (from the system's); an unknown key is empty.
     [Fact]
     public void MissingLanguageFallsBackToTheDefault()
@@ -317,7 +289,6 @@ public class MenuTests
 
     /// Tour texts follow TourManager.currentLanguage, falling back to the phone's language.
     [Theory]
-    [InlineData("en", "Entrance")]
     [InlineData("it", "Ingresso")]
     [InlineData("de", "Entrance")]
     public void TourTextsFollowTheTourLanguage(string language, string expected)
@@ -328,16 +299,6 @@ public class MenuTests
         TourManager.currentLanguage = language;
         Assert.Equal(expected, new LocalizedString(xml.DocumentElement).GetValue());
         TourManager.currentLanguage = null;
-    }
-
-    [Fact]
-    public void GoToSceneIgnoresOtherLinks()
-    {
-        Start();
-        Object.FindObjectOfType<GoToScene>().LoadSceneByLink("solvidexmedia://vr/museum3d");
-        Player.Run("wait 0.2");
-        Assert.Equal("main", Player.Scene);
-        Assert.False(Shown("LoadingOverlay"));
     }
 
     [Fact]

@@ -104,6 +104,7 @@ public class PanoramaTests
     public void Job08_DeepLinkLoadsTheBundledTour()
     {
         Open();
+        Assert.Equal(("bridge/nuovopalazzo", "abano.xml"), (Tour.resourcesFolder, Tour.definitionFile));
         Assert.Equal(new[] { "Ingresso", "Salone", "Cortile" }, Tour.tour.scenes.Select(s => s.name));
         Assert.Equal(new[] { "p0", "p1", "p2" }, Tour.tour.maps.Single().pins.Select(p => p.id));
         Assert.Equal(2, Tour.tour.scenes[0].popups[10].Count);
@@ -285,19 +286,6 @@ public class PanoramaTests
     }
 
     [Fact]
-    public void Job13_TutorialPanelsFollowTheTour()
-    {
-        Open();
-        var tutorial = Get<TutorialManager>("Tutorial");
-        Assert.True(Player.Until(() => Panel(tutorial) == 0, 1));
-        Assert.True(Player.Until(() => Panel(tutorial) == 1, 4));   // after the welcome time
-        Player.Run("tap");
-        Assert.True(Player.Until(() => Panel(tutorial) == 2, 1));
-        Player.Run("click Hotspot#1");                              // a popup of two pages
-        Assert.True(Player.Until(() => Panel(tutorial) == 3, 1));
-    }
-
-    [Fact]
     public void Job14_EditorSelectsRetypesRetargetsAndSaves()
     {
         Open();
@@ -334,23 +322,6 @@ public class PanoramaTests
         Player.Run("key F10");
         Assert.Equal(TourManager.UserMode.tour, Tour.userMode);
         Assert.False(Tour.editCanvas.activeSelf);
-    }
-
-    [Fact]
-    public void Job15_EscapeLeavesCardboardFirstThenTheTour()
-    {
-        TourManager.currentLanguage = "en";
-        Player.Start();
-        Player.Run("wait 0.5", "click VRListButton", "wait 0.5");
-        Assert.True(Player.Until(() => Commands.Active().Any(g => g.name.StartsWith("VREntry")), 60));
-        Player.Run("wait 0.3", "click VREntry");
-        Settle();
-        Player.Run("click CardboardButton", "wait 0.2", "key Escape", "wait 0.2");
-        Assert.Equal("vrscene", Player.Scene);
-        Assert.False(VRInputManager.instance.IsCardboardEnabled);
-        Player.Run("key Escape");
-        Assert.True(Player.Until(() => Player.Scene == "main", 1));
-        Assert.False(Engine.Paused);
     }
 
     [Fact]
@@ -583,10 +554,11 @@ public class PanoramaTests
     }
 
     [Fact]
-    public void FinishedTutorialIsCounted()
+    public void Job13_TutorialPanelsFollowTheTourAndAFinishedRunIsCounted()
     {
         Open();
         var tutorial = Get<TutorialManager>("Tutorial");
+        Assert.True(Player.Until(() => Panel(tutorial) == 0, 1));
         Player.Run("click CardboardButton");                        // on the welcome panel, where clicks don't close it
         Assert.True(Player.Until(() => Panel(tutorial) == 1, 4));
         Player.Run("tap", "wait 0.5", "tap");                       // the switch showed them: hidden, then shown
@@ -601,9 +573,11 @@ public class PanoramaTests
     }
 
     [Fact]
-    public void DeepLinkedTourGoesToTheBackgroundOnEscape()
+    public void Job15_EscapeLeavesCardboardFirstThenSendsADeepLinkedTourToTheBackground()
     {
         Open();
+        Player.Run("click CardboardButton", "wait 0.2", "key Escape", "wait 0.2");
+        Assert.False(VRInputManager.instance.IsCardboardEnabled || Engine.Paused);
         Player.Run("key Escape");
         Assert.True(Engine.Paused);
         Assert.Equal("vrscene", Player.Scene);

@@ -147,7 +147,7 @@ namespace UnityEngine
             for (var t = target.GetType(); t != null && !IsCoreType(t); t = t.BaseType)
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (!Serialized(f)) continue;
                     var ft = f.FieldType;
                     var v = f.GetValue(target);
                     if (v == null)
