@@ -232,11 +232,8 @@ public static class Commands
         }
         Material m = go.GetComponent<Renderer>()?.sharedMaterial;
         if (m != null)
-        {
-            Vector2 tiling = m.GetTextureScale("_MainTex"), offset = m.GetTextureOffset("_MainTex");
             s.Append(" shader=").Append(m.shader?.name).Append(" texture=").Append(m.GetTexture("_MainTex")?.name ?? "-")
-                .Append(Invariant($" tiling=({tiling.x:0.###},{tiling.y:0.###}) offset=({offset.x:0.###},{offset.y:0.###})"));
-        }
+                .Append(" tiling=").Append(m.GetTextureScale("_MainTex").ToString("0.###")).Append(" offset=").Append(m.GetTextureOffset("_MainTex").ToString("0.###"));
         if (go.GetComponent<Button>() != null) s.Append(" [button]");
         else if (go.GetComponent<EventTrigger>() != null) s.Append(" [trigger]");
         return s.ToString();

@@ -232,15 +232,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void ListMissingOnTheServerShowsItsErrorState()
-    {
-        Start("--server", Player.Server + "missing/");
-        Player.Run("click VRListButton");
-        Assert.True(Download(() => Shown("VRError")));
-        Assert.False(Shown("VRValid") || Shown("VRLoading"));
-    }
-
-    [Fact]
     public void ArEntryWithTheCameraDeniedShowsThePermissionsPopup()
     {
         Start("--permission", "denied");
@@ -267,10 +258,13 @@ public class MenuTests
     }
 
     [Fact]
-    public void FailedExtraTranslationsShowTheDownloadErrorAndGoBack()
+    public void FilesMissingOnTheServerShowTheListErrorOrTheDownloadErrorAndGoBack()
     {
         Start("--server", Player.Server + "missing/");
-        Player.Run("click CreditsButton");
+        Player.Run("click VRListButton");
+        Assert.True(Download(() => Shown("VRError")));
+        Assert.False(Shown("VRValid") || Shown("VRLoading"));
+        Player.Run("wait 0.5", "click VRBackButton", "wait 0.5", "click CreditsButton");
         Assert.True(Download(() => Shown("ErrorPopup")));
         Assert.Equal(Bundled("downloadError"), Text("ErrorText"));
         Player.Run("wait 0.5");

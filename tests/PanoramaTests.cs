@@ -126,7 +126,7 @@ public class PanoramaTests
     }
 
     [Fact]
-    public void Job09_ScenesChangeWithFadeRotationAndTilt()
+    public void Job09_ScenesChangeWithFadeRotationAndTiltAndTheEditorTurnsTextureAndFloorTogether()
     {
         Open();
         Player.Run("key F2", "wait 0.1");
@@ -151,6 +151,17 @@ public class PanoramaTests
         Assert.Equal(new Vector2(0.25f, 0), left.GetTextureOffset("_MainTex"));
         Same(Quaternion.Euler(90, -90, 0), Tour.floorCanvas.transform.rotation);
         Same(Quaternion.identity, Tour.equiSphere.transform.rotation);
+
+        Player.Run("key F10", "hold End 1");   // +0.001 a frame
+        float rotation = Tour.currentScene.rotation;
+        Assert.InRange(rotation, 0.3f, 0.32f);
+        Same(Quaternion.Euler(90, -360 * rotation, 0), Tour.floorCanvas.transform.rotation);
+        foreach (var r in new[] { Tour.LeftRenderer, Tour.RightRenderer })
+        {
+            Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_MainTex"));
+            Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_FadeTex"));
+            Assert.Equal((Vector2.one, Vector2.one), (r.material.GetTextureScale("_MainTex"), r.material.GetTextureScale("_FadeTex")));
+        }
     }
 
     [Fact]
@@ -183,13 +194,14 @@ public class PanoramaTests
     }
 
     [Fact]
-    public void Job10_ModelPopupButtonsTurnAndZoomTheModel()
+    public void Job10_ModelPopupButtonsTurnAndZoomTheModelAndPagesKeepOneModelAndTheirText()
     {
         Open();
         Player.Run("key F1");
         Settle();
         Player.Run("tap", "wait 0.5", "click Hotspot#1", "wait 0.5");
         Assert.Equal("Statue", Get<UIPopupModel2d>("ModelPopup2D").titleText.text);
+        Assert.False(Get<UIPopupModel2d>("ModelPopup2D").textBackground.activeSelf);   // the first page has no text
         Transform model = Get<ModelViewer>("ModelViewer2D").Model;
         Assert.Equal("model(Clone)", model.name);
         Player.Run("click RotateLeft", "wait 1", "click RotateStop");   // 61 frames at 90°/s
@@ -198,6 +210,15 @@ public class PanoramaTests
         Near(1 + 0.5f * 61 / 60, model.localScale.x, 0.001f);
         Player.Run("click ZoomIn", "wait 3", "click RotateStop");
         Assert.Equal(Vector3.one * 2, model.localScale);
+
+        Player.Run("click CloseButton", "wait 0.5", "click CardboardButton", "wait 0.2", "gaze Hotspot#1");   // the 3D popup
+        Assert.True(Player.Until(() => PopupOpen, 3));
+        var popup = Get<UIPopupModel>("ModelPopup");
+        Assert.False(popup.textBackground.activeSelf);
+        Player.Run("wait 0.5", "click NextArrow", "wait 0.5");
+        Assert.Equal("The courtyard statue.", popup.popupText.text);
+        Assert.True(popup.textBackground.activeSelf);
+        Assert.Equal(1, popup.modelViewer.transform.childCount);
     }
 
     [Fact]
@@ -391,23 +412,6 @@ public class PanoramaTests
     }
 
     [Fact]
-    public void EditorRotationTurnsTextureAndFloorTogether()
-    {
-        Open();
-        Same(Quaternion.Euler(90, -90, 0), Tour.floorCanvas.transform.rotation);
-        Player.Run("key F10", "hold End 1");   // +0.001 a frame
-        float rotation = Tour.currentScene.rotation;
-        Assert.InRange(rotation, 0.3f, 0.32f);
-        Same(Quaternion.Euler(90, -360 * rotation, 0), Tour.floorCanvas.transform.rotation);
-        foreach (var r in new[] { Tour.LeftRenderer, Tour.RightRenderer })
-        {
-            Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_MainTex"));
-            Assert.Equal(new Vector2(rotation, 0), r.material.GetTextureOffset("_FadeTex"));
-            Assert.Equal((Vector2.one, Vector2.one), (r.material.GetTextureScale("_MainTex"), r.material.GetTextureScale("_FadeTex")));
-        }
-    }
-
-    [Fact]
     public void FileTourFollowsOverrideTxtXmlDefaultsAndSimpleMode()
     {
         string data = Player.Start("--source", "file", "--link", Link);   // asks for the permission, granted
@@ -458,22 +462,6 @@ public class PanoramaTests
         Settle();
         Player.Run("tap", "wait 0.5", "click Hotspot#2");
         Assert.True(Player.Until(() => Get<UIHotSpotObject>("Hotspot#2").audioPlayer.isPlaying, 10));
-    }
-
-    [Fact]
-    public void ModelPagesKeepOneModelAndTheirText()
-    {
-        Open();
-        Player.Run("key F1");
-        Settle();
-        Player.Run("click CardboardButton", "wait 0.2", "gaze Hotspot#1");   // the first page has no text
-        Assert.True(Player.Until(() => PopupOpen, 3));
-        var popup = Get<UIPopupModel>("ModelPopup");
-        Assert.False(popup.textBackground.activeSelf);
-        Player.Run("wait 0.5", "click NextArrow", "wait 0.5");
-        Assert.Equal("The courtyard statue.", popup.popupText.text);
-        Assert.True(popup.textBackground.activeSelf);
-        Assert.Equal(1, popup.modelViewer.transform.childCount);
     }
 
     [Fact]

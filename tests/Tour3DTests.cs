@@ -109,28 +109,7 @@ public class Tour3DTests
     }
 
     [Fact]
-    public void Tour3D_GazeWalksOnlyAfterTheGazeTimer()
-    {
-        Player.Start("--link", "solvidexmedia://vr/museum3d");
-        Player.Run("wait 0.5");
-        Headset();
-        var timer = Player.Find("CursorTimer").GetComponent<Image>();
-
-        Player.Run("gaze WalkTo1", "wait 1");
-        Assert.InRange(timer.fillAmount, 0.3f, 0.7f);
-        Player.Run("gaze -", "wait 2");
-        Assert.Equal(0f, timer.fillAmount);
-        Assert.Equal(Vector3.zero, Rig);
-
-        Player.Run("gaze WalkTo1", "wait 1.5");
-        Assert.Equal(Vector3.zero, Rig);
-        Player.Run("wait 0.6");
-        Assert.Equal(new Vector3(10, 0, 0), Rig);
-        Assert.True(Shown("WalkTo2"));
-    }
-
-    [Fact]
-    public void Tour3D_TapInHeadsetClosesTheGazedPopup()
+    public void Tour3D_InHeadsetATapClosesTheGazedPopupAndGazeWalksOnlyAfterTheGazeTimer()
     {
         Player.Start("--link", "solvidexmedia://vr/museum3d");
         Player.Run("wait 0.5");
@@ -145,6 +124,20 @@ public class Tour3DTests
         Assert.False(Tour3DManager.instance.isPopupOpened);
         Assert.True(Shown("Examine") && Shown("WalkTo1"));
         Assert.Equal(1f, Player.Find("Cursor").GetComponent<CanvasGroup>().alpha);
+
+        var timer = Player.Find("CursorTimer").GetComponent<Image>();
+
+        Player.Run("gaze WalkTo1", "wait 1");
+        Assert.InRange(timer.fillAmount, 0.3f, 0.7f);
+        Player.Run("gaze -", "wait 2");
+        Assert.Equal(0f, timer.fillAmount);
+        Assert.Equal(Vector3.zero, Rig);
+
+        Player.Run("gaze WalkTo1", "wait 1.5");
+        Assert.Equal(Vector3.zero, Rig);
+        Player.Run("wait 0.6");
+        Assert.Equal(new Vector3(10, 0, 0), Rig);
+        Assert.True(Shown("WalkTo2"));
     }
 
     [Fact]
