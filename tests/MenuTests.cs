@@ -35,7 +35,7 @@ public class MenuTests
         Player.Run("wait 0.5");
     }
 
-    /// HTTP answers come in real time while frames run fast: a wide margin of frames for them.
+    /// HTTP answers: a wide margin for them.
     static bool Download(System.Func<bool> condition) => Player.Until(condition, 60);
 
     static bool Shown(string name) => Player.Find(name) != null;
