@@ -14,13 +14,6 @@ using static System.FormattableString;
 
 public static class Commands
 {
-    public const string Help =
-        "wait SECONDS | click NAME | gaze NAME (gaze - : leave) | tap | key KEY | hold KEY SECONDS | button NAME\n" +
-        "axis NAME VALUE (kept until set again) | drag DX DY | link URL | show | quit\n" +
-        "NAME: an active object's name (a clone's \"(Clone)\" may be left out); NAME#N: the N-th (from 0) of the\n" +
-        "active objects so named, in hierarchy order, as 'show' numbers them. A click goes to the first Button or\n" +
-        "EventTrigger from NAME up, unless a CanvasGroup above blocks raycasts.";
-
     public static bool Quitting { get; private set; }
 
     static GameObject gazed;
@@ -77,13 +70,12 @@ public static class Commands
                     break;
                 case "show": Console.Write(Screen()); break;
                 case "quit": Quitting = true; break;
-                case "help": Console.WriteLine(Help); break;
                 default: throw new FormatException("unknown command " + w[0]);
             }
         }
         catch (FormatException e)
         {
-            Console.WriteLine("? " + e.Message + "\n" + Help);
+            Console.WriteLine("? " + e.Message);
         }
     }
 

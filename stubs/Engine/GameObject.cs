@@ -83,11 +83,8 @@ namespace UnityEngine
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            bool received = false;
             foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
-                if (!mb.destroyed) received |= Engine.SendMessageTo(mb, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+                if (!mb.destroyed) Engine.SendMessageTo(mb, methodName, value);
         }
     }
 }

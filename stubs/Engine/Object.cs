@@ -47,7 +47,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type).ToArray();
     }
 
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+    public enum SendMessageOptions { DontRequireReceiver = 1 }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
