@@ -295,7 +295,7 @@ namespace UnityEngine
             if (result is IEnumerator routine && !mb.destroyed && mb.gameObject.activeInHierarchy) StartRoutine(mb, routine);
         }
 
-        internal static bool SendMessageTo(MonoBehaviour mb, string name, object value)
+        internal static void SendMessageTo(MonoBehaviour mb, string name, object value)
         {
             var m1 = FindMethod(mb.GetType(), name, 1);
             var m0 = FindMethod(mb.GetType(), name, 0);
@@ -303,10 +303,8 @@ namespace UnityEngine
             {
                 object arg = value ?? (m1.GetParameters()[0].ParameterType.IsValueType ? Activator.CreateInstance(m1.GetParameters()[0].ParameterType) : null);
                 Invoke(mb, m1, new[] { arg });
-                return true;
             }
-            if (m0 != null) { Invoke(mb, m0, null); return true; }
-            return false;
+            else if (m0 != null) Invoke(mb, m0, null);
         }
 
         // ---- coroutines ----
