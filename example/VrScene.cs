@@ -272,6 +272,7 @@ public static partial class Scenes
         Build.On(stop, popup.SetRotationY, 0);
         Build.On(stop, popup.SetZoom, 0);
         Build.Btn("CloseButton", panel, "errorClose", popup.CloseButtonPressed);
+        Arrows(popup, panel);
         return popup.gameObject;
     }
 

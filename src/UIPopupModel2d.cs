@@ -97,11 +97,10 @@ public class UIPopupModel2d : UIPopupBase
 		applyDefinition(myHotspot.lastPopupIndex);
 	}
 
-	/// <summary>
-	/// Doesn't call the base method, so the index and arrows aren't updated here.
-	/// </summary>
 	protected override void applyDefinition(int index)
 	{
+		base.applyDefinition(index);
+
 		// Always uses the shared viewer from VRInputManager and clears its previous model first.
 		modelViewer = VRInputManager.instance.modelViewer2d;
 		modelViewer.DestroyCurrentModel();

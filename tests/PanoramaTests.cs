@@ -210,14 +210,17 @@ public class PanoramaTests
         Near(1 + 0.5f * 61 / 60, model.localScale.x, 0.001f);
         Player.Run("click ZoomIn", "wait 3", "click RotateStop");
         Assert.Equal(Vector3.one * 2, model.localScale);
+        Player.Run("click NextArrow", "wait 0.5", "click CloseButton", "wait 0.5", "click Hotspot#1", "wait 0.5");
+        Assert.Equal("The courtyard statue.", Get<UIPopupModel2d>("ModelPopup2D").popupText.text);   // reopened on page two
+        Assert.True(Get<UIPopupModel2d>("ModelPopup2D").textBackground.activeSelf);
 
         Player.Run("click CloseButton", "wait 0.5", "click CardboardButton", "wait 0.2", "gaze Hotspot#1");   // the 3D popup
         Assert.True(Player.Until(() => PopupOpen, 3));
         var popup = Get<UIPopupModel>("ModelPopup");
-        Assert.False(popup.textBackground.activeSelf);
-        Player.Run("wait 0.5", "click NextArrow", "wait 0.5");
         Assert.Equal("The courtyard statue.", popup.popupText.text);
         Assert.True(popup.textBackground.activeSelf);
+        Player.Run("wait 0.5", "click PrevArrow", "wait 0.5");
+        Assert.False(popup.textBackground.activeSelf);
         Assert.Equal(1, popup.modelViewer.transform.childCount);
     }
 
