@@ -45,12 +45,16 @@ public class AdditionalLocalizationLoader : MonoBehaviour
             return;
         }
 
-        // Refresh all localized objects
-        gameObject.SetActive(false);
-        // Toggling the object off and on re-runs OnEnable on the children so they fetch the new
-        // strings, and the layout is then rebuilt at once.
-        gameObject.SetActive(true);
-        LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponent<RectTransform>());
+        // Refresh all localized objects, only if this menu is still visible: a hidden one fetches the
+        // new strings when it is shown again.
+        if (gameObject.activeInHierarchy)
+        {
+            gameObject.SetActive(false);
+            // Toggling the object off and on re-runs OnEnable on the children so they fetch the new
+            // strings, and the layout is then rebuilt at once.
+            gameObject.SetActive(true);
+            LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponent<RectTransform>());
+        }
 
         loadingOverlay.SetActive(false);
         SetLocalizedObjectsEnabled(true);

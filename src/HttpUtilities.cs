@@ -20,7 +20,8 @@ public static class HttpUtilities
                 X509Chain chain,
                 System.Net.Security.SslPolicyErrors sslPolicyErrors) =>
                 {
-                    bool isOk = true;
+                    // Only chain errors are looked into; any other error, such as a name mismatch, fails.
+                    bool isOk = (sslPolicyErrors & ~System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors) == System.Net.Security.SslPolicyErrors.None;
                     // If there are errors in the certificate chain,
                     // look at each error to determine the cause.
                     if (sslPolicyErrors != System.Net.Security.SslPolicyErrors.None)
@@ -35,7 +36,7 @@ public static class HttpUtilities
                             chain.ChainPolicy.RevocationFlag = System.Security.Cryptography.X509Certificates.X509RevocationFlag.EntireChain;
                             chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.Online;
                             chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(0, 1, 0);
-                            chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.AllFlags;
+                            chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.NoFlag;
 
                             bool chainIsValid = chain.Build((X509Certificate2)certificate);
                             if (!chainIsValid)

@@ -22,7 +22,15 @@ public class ListLoader : MonoBehaviour
 		this.SetLoadingState ();
 
 		using (var client = new HttpClient()) {
-			var response = await client.GetAsync(targetUrl);
+			HttpResponseMessage response;
+			try {
+				response = await client.GetAsync(targetUrl);
+			}
+			catch (HttpRequestException) {
+				// No answer at all, as when the host can't be reached, is an error too.
+				this.SetErrorState ();
+				return;
+			}
 			if (response.IsSuccessStatusCode) {
 				string jsonString = await response.Content.ReadAsStringAsync();
 				// JsonUtility needs the array wrapped in an object, so the payload must be shaped

@@ -20,9 +20,18 @@ public class MainAppButton : MonoBehaviour
         using (var client = new HttpClient())
         {
             cancelToken = new CancellationTokenSource ();
-            var response = await client.GetAsync(jsonUrl, cancelToken.Token);
-            var json = await response.Content.ReadAsStringAsync();
-            urls = JsonUtility.FromJson<JsonUrls> (json);
+            // No answer, an error status or a request cancelled by OnDisable opens nothing.
+            try {
+                var response = await client.GetAsync(jsonUrl, cancelToken.Token);
+                if (!response.IsSuccessStatusCode) {
+                    return false;
+                }
+                var json = await response.Content.ReadAsStringAsync();
+                urls = JsonUtility.FromJson<JsonUrls> (json);
+            }
+            catch (System.Exception e) when (e is HttpRequestException || e is System.OperationCanceledException) {
+                return false;
+            }
         }
 
         bool success = false;

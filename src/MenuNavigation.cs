@@ -164,7 +164,8 @@ internal class MenuPage
 			// page accepts input only when fully shown.
 			if (_t <= 0 && temp > 0) {
 				canvasGroup.gameObject.SendMessage ("OnAppearing", SendMessageOptions.DontRequireReceiver);
-			} else if (temp >= 1) {
+			}
+			if (temp >= 1) {
 				canvasGroup.gameObject.SendMessage ("OnAppeared", SendMessageOptions.DontRequireReceiver);
 			}
 			canvasGroup.alpha = this.transitionCurve.Evaluate (temp);

@@ -62,7 +62,7 @@ public class ResourcesLoader : MonoBehaviour
                 LoadTextureFromResources(filename, neverUnload, OnLoaded);
                 break;
             case TourManager.SourceType.file:
-                LoadTextureFromFile(filename, neverUnload);
+                LoadTextureFromFile(filename, neverUnload, OnLoaded);
                 break;
             case TourManager.SourceType.web:
                 LoadTextureFromWeb(filename, neverUnload, OnLoaded);
@@ -115,17 +115,17 @@ public class ResourcesLoader : MonoBehaviour
         }
     }
 
-    private void LoadTextureFromFile(string filename, bool neverUnload)
+    private void LoadTextureFromFile(string filename, bool neverUnload, Action<Texture2D> OnLoaded = null)
     {
         Dictionary<string, Texture2D> targetDict = (neverUnload) ? neverUnloadTextures : loadedTextures;
 
         if (!targetDict.ContainsKey(filename)
             && !alreadyLoading.Contains(filename))
         {
-            alreadyLoading.Add(filename);
             if (File.Exists(filename))
             {
-                StartCoroutine(doLoadTextureFromFile(filename, targetDict));
+                alreadyLoading.Add(filename);
+                StartCoroutine(doLoadTextureFromFile(filename, targetDict, OnLoaded));
             }
             else
             {
@@ -139,9 +139,9 @@ public class ResourcesLoader : MonoBehaviour
         if (!loadedAudioClips.ContainsKey(filename)
             && !alreadyLoading.Contains(filename))
         {
-            alreadyLoading.Add(filename);
             if (File.Exists(filename))
             {
+                alreadyLoading.Add(filename);
                 StartCoroutine(doLoadAudioClipFromFile(filename, OnLoaded));
             }
             else
@@ -158,9 +158,17 @@ public class ResourcesLoader : MonoBehaviour
         {
             byte[] textureBytes;
 
-            HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.GetAsync(path);
-            if(response.IsSuccessStatusCode) {
+            HttpResponseMessage response = null;
+            using (HttpClient client = new HttpClient())
+            {
+                try {
+                    response = await client.GetAsync(path);
+                }
+                catch (HttpRequestException) {
+                    // No answer at all is a failed load as well.
+                }
+            }
+            if(response != null && response.IsSuccessStatusCode) {
                 textureBytes = await response.Content.ReadAsByteArrayAsync();
                 Texture2D tex = new Texture2D(4 , 4, TextureFormat.DXT1, false);
                 tex.LoadImage(textureBytes);
@@ -176,6 +184,16 @@ public class ResourcesLoader : MonoBehaviour
                     OnLoaded(tex);
                 }
             }
+            else
+            {
+                // Nothing is stored, so a later request asks the server again.
+                Debug.LogWarning(string.Format("Cannot load texture {0} from web", path));
+                if (OnLoaded != null)
+                {
+                    OnLoaded(null);
+                }
+            }
+            response?.Dispose();
         }
     }
 
@@ -205,7 +223,7 @@ public class ResourcesLoader : MonoBehaviour
         }
     }
 
-    IEnumerator doLoadTextureFromFile(string filename, Dictionary<string, Texture2D> targetDict)
+    IEnumerator doLoadTextureFromFile(string filename, Dictionary<string, Texture2D> targetDict, Action<Texture2D> OnLoaded)
     {
         Texture2D tex = new Texture2D(4, 4, TextureFormat.RGBA32, false);
         WWW www = new WWW("file:///" + filename);
@@ -218,6 +236,10 @@ public class ResourcesLoader : MonoBehaviour
             Debug.LogWarning(string.Format("Cannot load texture {0} from disk", filename));
         }
         alreadyLoading.Remove(filename);
+        if (OnLoaded != null)
+        {
+            OnLoaded(tex);
+        }
     }
 
     IEnumerator doLoadAudioClipFromFile(string filename, Action<AudioClip> OnLoaded, bool stream = false)

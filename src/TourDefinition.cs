@@ -116,6 +116,7 @@ public class TourDefinition
         }
         catch (Exception e)
         {
+            Debug.LogError(string.Format("loadFromXML(): {0}", e.Message));
         }
         return (loaded);
     }

@@ -225,11 +225,12 @@ public partial class TourManager : MonoBehaviour
 				}
 				string overrideFilePath = Storage.combinePath(Storage.documents, this.resourcesFolder, this.overrideFileName);
 				if (File.Exists(overrideFilePath)) {
-					StreamReader reader = new StreamReader(overrideFilePath);
-					// The override file is read as three lines joined with '/' into one path.
-					// Missing lines become empty segments, which cleanPath is given to tidy.
-					var overrideDocPath = $"{reader.ReadLine()}/{reader.ReadLine()}/{reader.ReadLine()}";
-					this.resourcesFolder = Storage.cleanPath(overrideDocPath);
+					using (StreamReader reader = new StreamReader(overrideFilePath)) {
+						// The override file is read as three lines joined with '/' into one path.
+						// Missing lines become empty segments, which cleanPath is given to tidy.
+						var overrideDocPath = $"{reader.ReadLine()}/{reader.ReadLine()}/{reader.ReadLine()}";
+						this.resourcesFolder = Storage.cleanPath(overrideDocPath);
+					}
 				}
 				success = await loadTourFromFile(Storage.combinePath(Storage.documents, this.resourcesFolder, this.definitionFile));
 				break;
@@ -241,9 +242,10 @@ public partial class TourManager : MonoBehaviour
 		if (success)
 		{
 			tour.init();
-			// Requires CrossLevelVariables.instance to exist once a tour has loaded; the start
-			// scene always comes from it, replacing the inspector value.
-			startingScene = CrossLevelVariables.instance.StartScene;
+			// The start scene comes from CrossLevelVariables when it exists, replacing the
+			// inspector value.
+			if (CrossLevelVariables.instance != null)
+				startingScene = CrossLevelVariables.instance.StartScene;
             goToScene(startingScene);
         }
 		else
@@ -938,8 +940,7 @@ public partial class TourManager : MonoBehaviour
 		if (instance == null) { return; }
 		if (CrossLevelVariables.instance == null) { return; }
  
-		// If no SceneMenu is found, the message is only logged; the BackToMenu call below still
-		// runs on it.
+		// If no SceneMenu is found, the message is only logged and kept for the menu.
 		var menu = UnityEngine.Object.FindObjectOfType<SceneMenu>();
 		
 		if (menu == null) {
@@ -959,7 +960,9 @@ public partial class TourManager : MonoBehaviour
 		if (VRInputManager.instance != null && VRInputManager.instance.IsCardboardEnabled) {
 			VRInputManager.instance.SwitchTo2D();
 		}
-		menu.BackToMenu();
+		if (menu != null) {
+			menu.BackToMenu();
+		}
 	}
 
     #region GoogleAnalytics

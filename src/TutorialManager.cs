@@ -122,6 +122,8 @@ public class TutorialManager : MonoBehaviour
 
 	IEnumerator doCloseTutorial()
 	{
+		// Clicks during the close fade start no second one.
+		this.transitioning = true;
 		float t = 0;
 		float startAlpha = (currentTutorial >= 0) ? tutorials[currentTutorial].alpha : 0.0f;
 		while (t <= 1)
@@ -136,6 +138,7 @@ public class TutorialManager : MonoBehaviour
 			tutorials[currentTutorial].alpha = 0;
 			tutorials[currentTutorial].gameObject.SetActive(false);
 		}
+		this.transitioning = false;
 		 // Ends the run only if both later steps were reached; otherwise the object stays active
 		 // with no panel visible.
 		 tutorialEnded();

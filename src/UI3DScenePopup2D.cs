@@ -60,6 +60,9 @@ public class UI3DScenePopup2D : MonoBehaviour
         }
         else
         { 
+            // A close fade still running would hide the popup again, and t must match the alpha.
+            StopAllCoroutines();
+            t = 1;
             setAlpha(1);
         }
     }

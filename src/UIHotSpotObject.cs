@@ -218,6 +218,7 @@ public class UIHotSpotObject : MonoBehaviour
 
 			audioMixer.SetFloat("AmbientVolume", ambientVolume);
 			audioPlayer.Stop(); 
+			objectIcon.sprite = listenSpriteOff;
 		}
 	}
 
@@ -245,6 +246,12 @@ public class UIHotSpotObject : MonoBehaviour
             }
             else
             {
+                // A clip that played to its end is stopped as a toggle would, so the ambient volume
+                // comes back.
+                if (objectIcon.sprite == listenSpriteOn)
+                {
+                    StopAudio();
+                }
                 objectIcon.sprite = listenSpriteOff;
             }
         }

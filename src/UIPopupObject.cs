@@ -111,12 +111,12 @@ public class UIPopupObject : UIPopupBase {
         popupImage.enabled = !string.IsNullOrEmpty(imageName);
         if(popupImage.enabled){
             ResourcesLoader.instance.LoadTexture(imageName, TourManager.instance.loadFrom);
-            // The texture may still be loading. In that case Update assigns it and resizes once it
-            // arrives.
+            // The texture may still be loading. In that case the image shows nothing until Update
+            // assigns it and resizes once it arrives.
             if(ResourcesLoader.instance.isTextureLoaded(imageName)){
                 loadedImage = ResourcesLoader.instance.getLoadedTexture(imageName);
-                popupImage.texture = loadedImage;
             }
+            popupImage.texture = loadedImage;
         }
 
         // Resizing is deferred to LateUpdate. Several applyDefinition calls in one frame then cost
@@ -151,7 +151,7 @@ public class UIPopupObject : UIPopupBase {
             //IMAGE
             contentWidth = popupHeight - margin * 2;
             float imageWidth = 0;
-            if(popupImage.enabled){
+            if(popupImage.enabled && popupImage.texture != null){
                 sections ++;
                 imageWidth = contentWidth * (getTextureWidth(def) / getTextureHeight(def));
             }
@@ -164,13 +164,14 @@ public class UIPopupObject : UIPopupBase {
             textTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical,contentWidth);
             float textWidth = 0;
             // The text box widens one whole unit at a time until its wrapped text is no taller
-            // than the content height.
+            // than the content height, or until it holds the text on one line, as no width makes
+            // that lower.
             if(!string.IsNullOrEmpty(popupText.text)){
                 sections ++;
                 textWidth = 1;
                 textTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,textWidth);
                 textHeight = LayoutUtility.GetPreferredHeight(textTransform);
-                while(textHeight>contentWidth){
+                while(textHeight>contentWidth && textWidth<LayoutUtility.GetPreferredWidth(textTransform)){
                     textWidth ++;
                     textTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,textWidth);
                     textHeight = LayoutUtility.GetPreferredHeight(textTransform);
@@ -224,7 +225,7 @@ public class UIPopupObject : UIPopupBase {
             contentWidth = colls - margin*2;
             imageTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,contentWidth);
             float imageHeight = 0;
-            if(popupImage.enabled){
+            if(popupImage.enabled && popupImage.texture != null){
                 sections ++;
                 imageHeight = contentWidth / (getTextureWidth(def) / getTextureHeight(def));
             }
@@ -258,7 +259,7 @@ public class UIPopupObject : UIPopupBase {
 
     float getTextureHeight(PopupDefinition def){
         // A positive size in the definition overrides the texture's own. Otherwise
-        // popupImage.texture must already be assigned.
+        // popupImage.texture must already be assigned, as ResizePopup checks.
         return def.imageHeight > 0 ? def.imageHeight : popupImage.texture.height;
     }
 

@@ -93,7 +93,8 @@ public class VR3DInputManager : MonoBehaviour {
                 Set2DUIEnabled(true);
                 break;
             case inputMode.headset:
-                Set2DUIEnabled(false);
+                // The cardboard coroutine runs after the 2D one, so the headset mode stays.
+                SwitchToCardboard();
                 Recenter();
                 break;
         }

@@ -78,7 +78,7 @@ public class VRInputManager : MonoBehaviour
 	void Start()
 	{
 		// Start always passes through 2D mode first, which also closes popups and loads the empty
-		// XR device; the switch below then only adjusts which UI is shown.
+		// XR device; headset mode then switches to the cardboard, whose coroutine runs after the 2D one.
 		this.SwitchTo2D ();
 		Application.targetFrameRate = 60;
 		switch (this.currentInputMode) {
@@ -86,7 +86,7 @@ public class VRInputManager : MonoBehaviour
 			this.Set2DUIEnabled (true);
 			break;
 		case inputMode.headset:
-			this.Set2DUIEnabled (false);
+			this.SwitchToCardboard ();
 			this.Recenter ();
 			break;
 		}

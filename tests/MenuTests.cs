@@ -257,10 +257,14 @@ public class MenuTests
         Assert.False(Shown("MainAppPopup"));
     }
 
-    [Fact]
-    public void FilesMissingOnTheServerShowTheListErrorOrTheDownloadErrorAndGoBack()
+    /// Files missing on the server, or a server that can't be reached: the list's error, the download error
+    /// and back to main, and the main-app prompt opens nothing and comes back.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void FilesMissingOrNoServerShowTheListErrorOrTheDownloadErrorAndGoBack(bool unreachable)
     {
-        Start("--server", Player.Server + "missing/");
+        Start("--server", unreachable ? $"http://127.0.0.1:{Player.FreePort()}/" : Player.Server + "missing/");
         Player.Run("click VRListButton");
         Assert.True(Download(() => Shown("VRError")));
         Assert.False(Shown("VRValid") || Shown("VRLoading"));
@@ -269,6 +273,34 @@ public class MenuTests
         Assert.Equal(Bundled("downloadError"), Text("ErrorText"));
         Player.Run("wait 0.5");
         Assert.True(Shown("MainPage") && !Shown("CreditsPage"));
+        Player.Run("click ErrorClose", "click MainAppOpen");
+        Assert.True(Download(() => !Shown("MainAppPopup")));
+        Assert.Empty(Engine.OpenedUrls);
+        Assert.True(CrossLevelVariables.ShowMainAppPrompt);
+    }
+
+    /// Translations that arrive after the user left the credits leave the page hidden; it shows them when opened.
+    [Fact]
+    public void TranslationsArrivingAfterLeavingTheCreditsKeepThePageHidden()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        Start("--server", $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}/");
+        Player.Run("click CreditsButton", "wait 0.5", "click CreditsBackButton", "wait 0.5");
+        Assert.False(Shown("CreditsPage"));
+        byte[] body = new System.Net.Http.HttpClient().GetByteArrayAsync(Player.Server + "localization/extra_en.json").Result;
+        using (var client = listener.AcceptTcpClient())
+        {
+            var request = new System.IO.StreamReader(client.GetStream());
+            while (request.ReadLine() != "") { }
+            byte[] head = System.Text.Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n");
+            client.GetStream().Write(head.Concat(body).ToArray());
+        }
+        Assert.True(Download(() => LocalizationManager.GetLocalizedString("extraGreeting") != ""));
+        Player.Run("wait 0.2");
+        Assert.False(Shown("CreditsPage"));
+        Player.Run("click CreditsButton", "wait 0.5");
+        Assert.Equal("Welcome from the content server", Text("ExtraGreeting"));
     }
 
     /// A language without a file falls back to the default language (from the system's); an unknown key is empty.

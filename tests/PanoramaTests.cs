@@ -237,6 +237,10 @@ public class PanoramaTests
         Assert.False(hotspot.audioPlayer.isPlaying);
         Assert.Equal(0, Ambient());
         Assert.Equal("listenOff", hotspot.objectIcon.sprite.name);
+        Player.Run("click Hotspot#2", "wait 1");   // the half-second clip plays to its end
+        Assert.False(hotspot.audioPlayer.isPlaying);
+        Assert.Equal(0, Ambient());
+        Assert.Equal("listenOff", hotspot.objectIcon.sprite.name);
     }
 
     [Fact]
@@ -478,9 +482,53 @@ public class PanoramaTests
         Player.Run("tap", "wait 0.5", "click Hotspot#1");
         RawImage image = Get<UIPopupObject2d>("Popup2D").popupImage;
         Assert.True(Player.Until(() => image.texture != null && image.texture.width == 4));   // photo.png, 4 x 3
-        File.Copy(Path.Combine(dir, "scene0.png"), Path.Combine(dir, "late.png"));   // not there when the scene asked for it
-        Player.Run("wait 0.5", "click NextArrow");
+        Player.Run("click NextArrow");
+        Assert.True(Player.Until(() => Player.Logged("late.png from web")));          // not there yet
+        File.Copy(Path.Combine(dir, "scene0.png"), Path.Combine(dir, "late.png"));
+        Player.Run("click PrevArrow", "wait 0.5", "click NextArrow");
         Assert.True(Player.Until(() => image.texture.width == 8));                    // late.png, 8 x 4
+    }
+
+    /// In the headset the 3D popup shows no picture of another page while its own is missing, asks for the
+    /// file again on the next visit, and a text too large for a horizontal popup doesn't freeze it.
+    [Fact]
+    public void HeadsetPopupShowsOnlyItsOwnPictureAndFitsLargeText()
+    {
+        string data = Player.Start("--source", "file", "--link", Link), dir = Path.Combine(data, "bridge", "nuovopalazzo");
+        CopyTour(dir, ("scene0.xml", "<text><localization language=\"it\">Pagina uno", "<image src=\"photo.png\"/><text><localization language=\"it\">Pagina uno"),
+            ("scene0.xml", "<text><localization language=\"it\">Pagina due", "<image src=\"late.png\"/><text><localization language=\"it\">Pagina due"),
+            ("scene1.xml", "<text>", "<text size=\"300\">"));
+        Player.Run("link " + Link);
+        Settle();
+        Player.Run("click CardboardButton", "wait 0.2", "gaze Hotspot#1", "wait 2.5");
+        RawImage image = Get<UIPopupObject>("Popup").popupImage;
+        Assert.Equal(4, image.texture.width);                                          // photo.png
+        Player.Run("gaze NextArrow", "wait 2.5");
+        Assert.Null(image.texture);                                                    // late.png is missing
+        File.Copy(Path.Combine(dir, "scene0.png"), Path.Combine(dir, "late.png"));
+        Player.Run("gaze PrevArrow", "wait 2.5", "gaze NextArrow", "wait 2.5");
+        Assert.True(Player.Until(() => image.texture != null && image.texture.width == 8));
+        Player.Run("gaze -", "tap", "key F2");
+        Settle();
+        var open = System.Threading.Tasks.Task.Run(() => Player.Run("tap", "wait 0.5", "gaze Hotspot#2", "wait 2.5"));
+        Assert.True(open.Wait(TimeSpan.FromSeconds(60)), "the large text froze the popup");
+        Assert.True(PopupOpen);
+    }
+
+    /// A scene whose input manager is set to the headset starts in the headset.
+    [Fact]
+    public void ASceneSetToTheHeadsetStartsInTheHeadset()
+    {
+        Player.Start();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("vrscene");
+        Engine.Frame();
+        var input = VRInputManager.instance;
+        input.currentInputMode = VRInputManager.inputMode.headset;   // as the scene's inspector would set it, before Start
+        Settle();
+        Player.Run("wait 0.2");
+        Assert.Equal(VRInputManager.inputMode.headset, input.currentInputMode);
+        Assert.True(input.IsCardboardEnabled && input.raycaster3d.enabled && UnityEngine.XR.XRSettings.enabled);
+        Assert.False(input.UIRoot2D.activeSelf);
     }
 
     [Fact]

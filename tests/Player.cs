@@ -40,7 +40,7 @@ public static class Player
         return $"http://127.0.0.1:{port}/";
     }
 
-    static int FreePort()
+    public static int FreePort()
     {
         var l = new TcpListener(System.Net.IPAddress.Loopback, 0);
         l.Start();

@@ -141,6 +141,19 @@ public class Tour3DTests
     }
 
     [Fact]
+    public void Tour3D_ASceneSetToTheHeadsetStartsInTheHeadset()
+    {
+        Player.Start();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("vrscene3d");
+        Engine.Frame();
+        Input3D.currentInputMode = VR3DInputManager.inputMode.headset;   // as the scene's inspector would set it, before Start
+        Player.Run("wait 0.5");
+        Assert.Equal(VR3DInputManager.inputMode.headset, Input3D.currentInputMode);
+        Assert.True(Input3D.IsCardboardEnabled && Input3D.raycaster3d.enabled && XRSettings.enabled);
+        Assert.False(Shown("UIRoot2D"));
+    }
+
+    [Fact]
     public void Tour3D_EscapeAfterADeepLinkSendsTheAppToTheBackgroundAndANewLinkShowsTheModel()
     {
         Player.Start("--link", "solvidexmedia://vr/museum3d");

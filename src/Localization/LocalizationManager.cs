@@ -135,7 +135,16 @@ namespace Localization
             // LocalizationDictionary is still null.
             using (var httpClient = new HttpClient())
             {
-                var httpResponse = await httpClient.GetAsync(url);
+                HttpResponseMessage httpResponse;
+                try
+                {
+                    httpResponse = await httpClient.GetAsync(url);
+                }
+                catch (HttpRequestException)
+                {
+                    // A server that can't be reached is a failed download too.
+                    return false;
+                }
 
                 if (httpResponse.IsSuccessStatusCode)
                 {

@@ -1,5 +1,6 @@
 // Stand-in for Unity UI (UnityEngine Canvas/CanvasGroup, UnityEngine.UI graphics, buttons and layout): plain data holders, nothing drawn.
 using System;
+using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
@@ -115,6 +116,14 @@ namespace UnityEngine.UI
             var text = rect.GetComponent<Text>();
             if (text != null) return TextHeight(text.text, text.fontSize, rect.rect.width);
             return 0;
+        }
+
+        /// The width of the text unwrapped: its longest line, characters half the font size wide.
+        public static float GetPreferredWidth(RectTransform rect)
+        {
+            var tmp = rect.GetComponent<TMPro.TextMeshProUGUI>();
+            if (tmp == null || string.IsNullOrEmpty(tmp.text)) return 0;
+            return tmp.text.Replace("\r", "").Split('\n').Max(l => l.Length) * tmp.fontSize * 0.5f;
         }
 
         internal static float TextHeight(string text, float fontSize, float width)
