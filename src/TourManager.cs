@@ -371,6 +371,8 @@ public partial class TourManager : MonoBehaviour
 	{
 		HotSpotDefinition hd = hotspotObjects[_editHotspotIndex].getDefinition();
 		currentScene.removeHotspot(hd);
+		// Editing stops at once, as Destroy waits for the end of the frame.
+		hotspotObjects[_editHotspotIndex].setEditing(false);
 		Destroy(hotspotObjects[_editHotspotIndex].gameObject);
 		hotspotObjects.RemoveAt(_editHotspotIndex);
 		// Reselects the same index after removal, so the next hotspot takes the deleted one's

@@ -345,7 +345,9 @@ public class PanoramaTests
             Assert.Equal("4", hotspots[1].Attributes["type"].Value);
         }
         finally { File.Delete(saved); }
-        Player.Run("button Back", "button Back", "button Back", "key F2");   // no hotspot left, then another scene
+        Player.Run("button Back", "button Back", "button Back");   // no hotspot left
+        Assert.False(Player.Logged("ArgumentOutOfRange"));
+        Player.Run("key F2");                                       // then another scene
         Settle();
         Player.Run("key F10");
         Assert.Equal(TourManager.UserMode.tour, Tour.userMode);
