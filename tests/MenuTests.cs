@@ -288,7 +288,7 @@ public class MenuTests
         Start("--server", $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}/");
         Player.Run("click CreditsButton", "wait 0.5", "click CreditsBackButton", "wait 0.5");
         Assert.False(Shown("CreditsPage"));
-        byte[] body = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Engine.ResourcesPath, "..", "..", "stubs", "content", "localization", "extra_en.json"));
+        byte[] body = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Player.Content, "localization", "extra_en.json"));
         using (var client = listener.AcceptTcpClient())
         {
             var request = new System.IO.StreamReader(client.GetStream());

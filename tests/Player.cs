@@ -14,17 +14,19 @@ public static class Player
 {
     static string serverUrl;
 
-    /// The content server (python3 http.server on stubs/content), started once for the whole run.
-    public static string Server
+    /// The folder the content server serves: stubs/content.
+    public static string Content
     {
         get
         {
-            if (serverUrl != null) return serverUrl;
             string dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "stubs", "content"))) dir = Path.GetDirectoryName(dir);
-            return serverUrl = Serve(Path.Combine(dir, "stubs", "content"));
+            return Path.Combine(dir, "stubs", "content");
         }
     }
+
+    /// The content server (python3 http.server on stubs/content), started once for the whole run.
+    public static string Server => serverUrl ??= Serve(Content);
 
     /// The same server on another folder, for the rest of the run.
     public static string Serve(string dir)
