@@ -17,7 +17,7 @@ public class PointerPosition : MonoBehaviour
 		get
 		{
 			// Unity's bool conversion also treats a destroyed object as absent.
-			if ((bool)currentGameObject)
+			if (currentGameObject)
 			{
 				return currentGameObject.CompareTag("HideCursor");
 			}

@@ -971,7 +971,7 @@ public partial class TourManager : MonoBehaviour
 
     void OnEnable()
 	{
-		googleAnalytics?.LogScreen($"VR");
+		googleAnalytics?.LogScreen("VR");
 	}
 
     #endregion

@@ -33,8 +33,8 @@ public class UICursorTimer : MonoBehaviour
     {
         get
         {
-            if ((bool)VRInputManager.instance) return VRInputManager.instance.gazeTimer;
-            if ((bool)VR3DInputManager.instance) return VR3DInputManager.instance.gazeTimer;
+            if (VRInputManager.instance) return VRInputManager.instance.gazeTimer;
+            if (VR3DInputManager.instance) return VR3DInputManager.instance.gazeTimer;
 
             return 1f;
         }

@@ -280,7 +280,7 @@ public class UIHotSpotObject : MonoBehaviour
 		{
 			// In hands-free mode, holding the gaze until the cursor timer finishes acts as a
 			// click.
-			VRInputManager.instance.cursorTimer.StartTimer(new System.Action(Event_Click_Action));
+			VRInputManager.instance.cursorTimer.StartTimer(Event_Click_Action);
 		}
 	}
 
