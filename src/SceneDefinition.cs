@@ -214,9 +214,7 @@ public class SceneDefinition
 
     public static string processText(string text)
     {
-        string stepOne = text.Replace("[[", "<");
-        string stepTwo = stepOne.Replace("]]", ">");
-        return stepTwo.Trim();
+        return text.Replace("[[", "<").Replace("]]", ">").Trim();
     }
     
     public bool SaveToFile(string filename)
