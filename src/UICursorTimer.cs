@@ -6,7 +6,7 @@ using UnityEngine.UI;
 public class UICursorTimer : MonoBehaviour
 {
     private Image myImage;
-    private float rate = 0.016666668f;
+    private float rate = 1f / 60f;
 
     private void Awake()
     {

@@ -125,7 +125,7 @@ public class UIPopupObject2d : UIPopupBase {
         Debug.Log(imageRootTransform.rect);
     }
 
-    public override IEnumerator fadeIn(bool reverse = false, bool scale = true, float fadeDuration = .35f){
+    public override IEnumerator fadeIn(bool reverse = false, bool scale = true, float fadeDuration = fadeDuration){
         // The scale argument is overridden, so this popup only fades alpha.
         scale = false;
         fading = true;
