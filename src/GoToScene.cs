@@ -28,8 +28,8 @@ public class GoToScene : MonoBehaviour
     /// </summary>
     public void LoadSceneByLink(string link)
     {
-        string vrLogPrefix = "smartmarcamedia://3d/";
-        if (link.StartsWith(vrLogPrefix)) {
+        string link3DPrefix = "smartmarcamedia://3d/";
+        if (link.StartsWith(link3DPrefix)) {
             EnableOverlay ();
             SceneManager.LoadScene ("vrscene3d");
         } 

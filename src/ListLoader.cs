@@ -73,11 +73,11 @@ public class ListLoader : MonoBehaviour
 		}
 		foreach (JsonListElement ele in this.jsonElements)
 		{
-			this.InstatiateEntry(ele);
+			this.InstantiateEntry(ele);
 		}
 	}
 
-	protected virtual void InstatiateEntry(JsonListElement element)
+	protected virtual void InstantiateEntry(JsonListElement element)
 	{
 		GameObject newEntry = Instantiate(this.GetEntryPrefab(element), Vector3.zero, Quaternion.identity, listRootTransform);
 		// Parenting under a scaled canvas can change the entry's scale, so it is reset to 1.

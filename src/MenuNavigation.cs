@@ -143,7 +143,7 @@ internal class MenuPage
 {
 	public CanvasGroup canvasGroup;
 	private float _t = -1;
-	private float temp;
+	private float clampedValue;
 	public AnimationCurve transitionCurve;
 	public float target;
 
@@ -156,21 +156,21 @@ internal class MenuPage
 		set { 
 			// The value is clamped, so an overshoot lands exactly on 0 or 1 and the equality check
 			// in Update stops there.
-			temp = Mathf.Clamp01(value);
-			if (temp == _t)
+			clampedValue = Mathf.Clamp01(value);
+			if (clampedValue == _t)
 				return;
-			canvasGroup.gameObject.SetActive (temp > 0);
+			canvasGroup.gameObject.SetActive (clampedValue > 0);
 			// OnAppearing fires once as the page leaves 0, and OnAppeared when it reaches 1; the
 			// page accepts input only when fully shown.
-			if (_t <= 0 && temp > 0) {
+			if (_t <= 0 && clampedValue > 0) {
 				canvasGroup.gameObject.SendMessage ("OnAppearing", SendMessageOptions.DontRequireReceiver);
 			}
-			if (temp >= 1) {
+			if (clampedValue >= 1) {
 				canvasGroup.gameObject.SendMessage ("OnAppeared", SendMessageOptions.DontRequireReceiver);
 			}
-			canvasGroup.alpha = this.transitionCurve.Evaluate (temp);
-			canvasGroup.blocksRaycasts = temp>=1;
-			this._t = temp;
+			canvasGroup.alpha = this.transitionCurve.Evaluate (clampedValue);
+			canvasGroup.blocksRaycasts = clampedValue>=1;
+			this._t = clampedValue;
 		} 
 	}
 

@@ -949,12 +949,12 @@ public partial class TourManager : MonoBehaviour
 			Debug.Log("Missing \"SceneMenu\" component in the scene");
 		}
 		
-		var editorMessage = LocalizationManager.GetLocalizedString(message);
+		var localizedMessage = LocalizationManager.GetLocalizedString(message);
 		// When no localized string exists, the key itself is shown.
-		if (string.IsNullOrWhiteSpace(editorMessage)) {
-			editorMessage = message;
+		if (string.IsNullOrWhiteSpace(localizedMessage)) {
+			localizedMessage = message;
 		}
-		CrossLevelVariables.instance.CrossLevelErrorMessage = editorMessage;
+		CrossLevelVariables.instance.CrossLevelErrorMessage = localizedMessage;
 		// The deep link is cleared so the same failing tour is not requested again on return to
 		// the menu.
 		CrossLevelVariables.instance.DeepLinkUrl = String.Empty;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class UICursor : MonoBehaviour
 {
 	private Fade myFade;
-	RectTransform myTransofrm;
+	RectTransform myTransform;
 	Image myImage;
 	Vector3 currentPosition = Vector3.zero;
 	Vector3 currentScale = Vector3.one;
@@ -17,7 +17,7 @@ public class UICursor : MonoBehaviour
 	void Awake()
 	{
 		myFade = GetComponent<Fade>();
-		myTransofrm = GetComponent<RectTransform>();
+		myTransform = GetComponent<RectTransform>();
 		myImage = GetComponent<Image>();
 	}
 	// Use this for initialization
@@ -54,8 +54,8 @@ public class UICursor : MonoBehaviour
 		}
 		// Scale grows with distance, so the cursor keeps the same apparent size at any depth.
 		currentScale.x = currentScale.y = currentScale.z = currentPosition.z;
-		myTransofrm.localPosition = currentPosition;
-		myTransofrm.localScale = currentScale;
+		myTransform.localPosition = currentPosition;
+		myTransform.localScale = currentScale;
 	}
 
 	public void FadeIn(bool immediate = false)

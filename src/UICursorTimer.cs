@@ -42,16 +42,16 @@ public class UICursorTimer : MonoBehaviour
 
     IEnumerator doProgressTimer(Action elapsedCallback)
     {
-        var st   = Time.timeSinceLevelLoad;
-        var target = st + gazeTimer;
-        while (st < target)
+        var now = Time.timeSinceLevelLoad;
+        var target = now + gazeTimer;
+        while (now < target)
         {
-            st = Time.timeSinceLevelLoad;
+            now = Time.timeSinceLevelLoad;
             yield return new WaitForSeconds(rate);
             
             // Fill is the elapsed fraction, e.g. with a gaze time of 2 and 0.5 left it is 1 - 0.25
             // = 0.75.
-            SetTimer(1f -((target - st) / gazeTimer) );
+            SetTimer(1f -((target - now) / gazeTimer) );
         }
         SetTimer(1f);
         // Waiting one step lets the full ring show before the callback fires.

@@ -73,7 +73,7 @@ public class UIHotspot3dObject : MonoBehaviour
                 // Alpha is zeroed right away so this hotspot vanishes while the others go through
                 // setHotspotVisibility.
                 wholePanel.alpha = 0f; // KILL THE HOTSPOT
-                Tour3DManager.instance.setHotspotVisibility(false, /*resetFades*/ false, /* enablteInputEvent */ true);
+                Tour3DManager.instance.setHotspotVisibility(false, immediate: false, alsocursor: true);
                 break;
             default:
                 break;

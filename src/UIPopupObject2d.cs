@@ -101,7 +101,7 @@ public class UIPopupObject2d : UIPopupBase {
                     loadedImage = ResourcesLoader.instance.getLoadedTexture(imageName);
                     popupImage.texture = loadedImage;
                 }
-                ResizeImageContiner();
+                ResizeImageContainer();
             }
         }
     }
@@ -110,7 +110,7 @@ public class UIPopupObject2d : UIPopupBase {
     /// Fits the image root to the image's aspect. Example: aspect 1.5, container ratio 2, height
     /// 400 gives a root width of 600.
     /// </summary>
-    void ResizeImageContiner(){
+    void ResizeImageContainer(){
         float containerWidthHeight = imageRootTransform.rect.width / imageTransform.rect.height;
         float imageWidthHeight = currentPopupDefinition.imageWidth / currentPopupDefinition.imageHeight;
         
