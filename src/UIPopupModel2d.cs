@@ -166,7 +166,7 @@ public class UIPopupModel2d : UIPopupBase
 		LeanTouch.OnFingerTap += LeanTest;
 	}
 
-	void LeanTest(LeanFinger obj)
+	void LeanTest(LeanFinger finger)
 	{
 		System.Console.WriteLine("LeanTest");
 	}
