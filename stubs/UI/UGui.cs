@@ -107,6 +107,9 @@ namespace UnityEngine.UI
 
     public static class LayoutUtility
     {
+        /// A character's width, in font sizes, for both the height and the width estimates.
+        const float charWidthPerFontSize = 0.5f;
+
         /// A plain estimate from the TextMeshProUGUI or Text on the rect: characters half the font size wide,
         /// wrapped to the rect's width, lines 1.2 font sizes tall. Never taller when wider.
         public static float GetPreferredHeight(RectTransform rect)
@@ -123,13 +126,13 @@ namespace UnityEngine.UI
         {
             var tmp = rect.GetComponent<TMPro.TextMeshProUGUI>();
             if (tmp == null || string.IsNullOrEmpty(tmp.text)) return 0;
-            return tmp.text.Replace("\r", "").Split('\n').Max(l => l.Length) * tmp.fontSize * 0.5f;
+            return tmp.text.Replace("\r", "").Split('\n').Max(l => l.Length) * tmp.fontSize * charWidthPerFontSize;
         }
 
         internal static float TextHeight(string text, float fontSize, float width)
         {
             if (string.IsNullOrEmpty(text) || fontSize <= 0) return 0;
-            float charWidth = fontSize * 0.5f;
+            float charWidth = fontSize * charWidthPerFontSize;
             int perLine = Math.Max(1, (int)Math.Floor(width / charWidth + 1e-4f));
             int lines = 0;
             foreach (string paragraph in text.Replace("\r", "").Split('\n'))
